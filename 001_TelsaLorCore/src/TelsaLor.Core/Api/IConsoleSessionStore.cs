@@ -1,0 +1,3 @@
+namespace TelsaLor.Core.Api;
+
+public interface IConsoleSessionStore { string? Session { get; set; } }

@@ -1,0 +1,3 @@
+namespace TelsaLor.Core.Api;
+
+public interface ITokenStore { string? DeviceToken { get; set; } }

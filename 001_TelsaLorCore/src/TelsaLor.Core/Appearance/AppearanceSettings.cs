@@ -1,0 +1,3 @@
+namespace TelsaLor.Core.Appearance;
+
+public enum AccentKind { System, Preset, Custom }

@@ -1,0 +1,10 @@
+namespace TelsaLor.Core.Backup;
+
+public enum BackupMode { Merge, Replace }
+
+public enum SubscriptionImportOutcome
+{
+    Subscribed, AlreadySubscribed, DuplicateId, DuplicateConfirmable,
+    IdRequired, CodeGone, Failed,
+    DuplicateInFile,
+}

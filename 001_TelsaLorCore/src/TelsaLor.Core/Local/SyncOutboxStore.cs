@@ -1,0 +1,10 @@
+namespace TelsaLor.Core.Local;
+
+public enum OutboxType
+{
+    MarkAppRead,
+    DeleteMessage,
+    DeleteMessages,
+    DeleteApp,
+    Unsubscribe
+}

@@ -1,0 +1,3 @@
+namespace TelsaLor.Core.Local;
+
+public enum TodoGlanceKind { Today, Overdue }

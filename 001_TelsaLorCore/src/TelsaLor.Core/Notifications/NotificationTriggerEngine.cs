@@ -1,0 +1,5 @@
+namespace TelsaLor.Core.Notifications;
+
+public enum ReminderKind { Todo, DDay }
+
+public enum ToastAction { Open, Reply, ReplyText }

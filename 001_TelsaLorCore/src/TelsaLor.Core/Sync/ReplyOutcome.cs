@@ -1,0 +1,3 @@
+namespace TelsaLor.Core.Sync;
+
+public enum ReplyOutcome { Answered, AlreadyAnswered, Expired }

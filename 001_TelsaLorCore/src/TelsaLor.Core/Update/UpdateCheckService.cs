@@ -1,0 +1,3 @@
+namespace TelsaLor.Core.Update;
+
+public enum ManualCheckKind { UpToDate, Available, Failed }
