@@ -5,7 +5,8 @@ namespace TelsaLor.Core.Developer;
 
 public enum DevKeyState { NotLoaded, Loading, Loaded, NeedsRotation, Failed }
 
-public sealed record DevFlowBox(string Title, string Detail, bool DetailIsCode, bool IsTarget);
+/// <summary>흐름도의 한 칸. Lit은 강조된 칸(TelsaLor·API, 코드 같은 설명), Recv는 알림을 받는 칸.</summary>
+public sealed record DevFlowBox(string Title, string Detail, bool Lit = false, bool Recv = false);
 
 public sealed record DevToolTab(string Id, string Title, string Code, string Note);
 

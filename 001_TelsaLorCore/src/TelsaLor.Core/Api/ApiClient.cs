@@ -80,9 +80,11 @@ namespace TelsaLor.Core.Api
 
         public Task<InboxResponse> GetInboxAsync(
             string since = null, string cursor = null, string appId = null,
-            string query = null, int limit = 50, CancellationToken ct = default)
+            string query = null, int previewLimit = 50, CancellationToken ct = default,
+            string syncCursor = null)
         {
-            var parts = new List<string> { $"limit={limit}" };
+            var parts = new List<string> { $"limit={previewLimit}" };
+            if (!string.IsNullOrEmpty(syncCursor)) parts.Add("sync_cursor=" + Uri.EscapeDataString(syncCursor));
             if (!string.IsNullOrEmpty(since)) parts.Add("since=" + Uri.EscapeDataString(since));
             if (!string.IsNullOrEmpty(cursor)) parts.Add("cursor=" + Uri.EscapeDataString(cursor));
             if (!string.IsNullOrEmpty(appId)) parts.Add("app=" + Uri.EscapeDataString(appId));

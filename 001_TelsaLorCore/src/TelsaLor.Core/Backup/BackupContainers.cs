@@ -67,6 +67,54 @@ public sealed record BackupDDay
         CreatedAt = BackupFormat.Instant(d.CreatedAt),
         UpdatedAt = d.UpdatedAt is { } u ? BackupFormat.Instant(u) : null,
     };
+
+    /// <summary>백업 항목을 로컬 D-day로 되살린다. 잘못된 id/날짜/시각/길이/음력/규칙이면 null(복원에서 건너뜀).</summary>
+    public LocalDDay? ToDDay()
+    {
+        if (!Guid.TryParse(Id, out _)) return null;
+        if (Title.Length > 200) return null;
+        if (BackupFormat.Day(Date) is not { } date) return null;
+        var createdAt = BackupFormat.Instant(CreatedAt);
+        if (createdAt is null) return null;
+        if (!BackupFormat.ValidLunar(LunarYear, LunarMonth, LunarDay)) return null;
+        if (CalendarKind is not (null or "solar" or "lunar")) return null;
+        if (RepeatRule is not (null or "weekly" or "monthly" or "yearly")) return null;
+        DateTimeOffset? reminderAt = BackupFormat.HourMinute(ReminderTime) is var (h, m)
+            ? date.AddHours(h).AddMinutes(m)
+            : null;
+        return new LocalDDay
+        {
+            Id = Id.ToLowerInvariant(),
+            Title = Title,
+            Date = date,
+            ReminderAt = reminderAt,
+            ReminderLeadDays = ReminderLeadDays,
+            Symbol = Symbol is { } sym ? DDaySymbols.SymbolForBackupKey(sym) : null,
+            CalendarKind = CalendarKind switch
+            {
+                "solar" => DDayCalendarKind.Solar,
+                "lunar" => DDayCalendarKind.Lunar,
+                _ => null,
+            },
+            RepeatRule = RepeatRule switch
+            {
+                "weekly" => DDayRepeatRule.Weekly,
+                "monthly" => DDayRepeatRule.Monthly,
+                "yearly" => DDayRepeatRule.Yearly,
+                _ => null,
+            },
+            LunarYear = LunarYear,
+            LunarMonth = LunarMonth,
+            LunarDay = LunarDay,
+            IsLeapMonth = IsLeapMonth,
+            MonthlyLastDay = MonthlyLastDay,
+            SourceAppId = SourceAppId,
+            SourceAppName = SourceAppName,
+            SourceAppIcon = SourceAppIcon,
+            CreatedAt = createdAt.Value,
+            UpdatedAt = BackupFormat.Instant(UpdatedAt),
+        };
+    }
 }
 
 /// <summary>백업의 TODO 항목 — 파일 계약의 camelCase 필드.</summary>

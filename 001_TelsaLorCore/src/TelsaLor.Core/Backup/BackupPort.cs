@@ -4,7 +4,7 @@ public enum BackupMode { Merge, Replace }
 
 public enum SubscriptionImportOutcome
 {
-    Subscribed, AlreadySubscribed, DuplicateId, DuplicateConfirmable,
+    Subscribed, SubscribedWithoutId, AlreadySubscribed, DuplicateId, DuplicateConfirmable,
     IdRequired, CodeGone, Failed,
     DuplicateInFile,
 }

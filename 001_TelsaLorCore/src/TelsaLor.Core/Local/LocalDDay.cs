@@ -13,7 +13,7 @@ public sealed record LocalDDay
     public required string Title { get; init; }
     public required DateTimeOffset Date { get; init; }
     public DateTimeOffset? ReminderAt { get; init; }
-    public IReadOnlyList<int> ReminderLeadDays { get; init; }
+    public IReadOnlyList<int>? ReminderLeadDays { get; init; }
     public string? Symbol { get; init; }
 
     /// <summary>null은 양력(Solar)과 동치.</summary>
@@ -45,6 +45,9 @@ public sealed record LocalDDay
     public string DisplaySymbol => Symbol ?? DDaySymbols.Default;
 
     public DateTimeOffset EffectiveUpdatedAt => UpdatedAt ?? CreatedAt;
+
+    /// <summary>알림을 보낼 며칠 전 목록. 비어 있으면 당일(0) 하나.</summary>
+    public IReadOnlyList<int> EffectiveLeadDays => ReminderLeadDays is { Count: > 0 } leads ? leads : [0];
 }
 
 /// <summary>

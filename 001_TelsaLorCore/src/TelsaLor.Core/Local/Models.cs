@@ -137,25 +137,6 @@ public sealed record LocalSubscription
     public bool LocallyRemoved { get; init; }
 }
 
-/// <summary>The kinds of offline-safe device→server write an <see cref="OutboxOp"/> can carry.</summary>
-public enum OutboxType
-{
-    /// <summary>POST /v1/user/subscriptions with the local code's resolution fields.</summary>
-    Subscribe,
-
-    /// <summary>POST /v1/user/subscriptions/{id}/disconnect; on success the subscription's
-    /// local rows are soft-deleted (messages and subscription alike).</summary>
-    Disconnect,
-
-    /// <summary>POST /v1/user/messages/{id}/read; retried until the relay's receipt answer
-    /// lands (<c>read=1 || locally_deleted=1</c>).</summary>
-    ReceiptRead,
-
-    /// <summary>POST /v1/user/messages/{id}/delete; same drain rule as
-    /// <see cref="ReceiptRead"/>.</summary>
-    ReceiptDelete,
-}
-
 /// <summary>
 /// A durable, typed device→server write waiting for the next opportunistic drain. Each
 /// record carries its own idempotency key in the payload (subscription: the code;

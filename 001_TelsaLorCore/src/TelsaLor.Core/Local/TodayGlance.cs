@@ -1,3 +1,3 @@
 namespace TelsaLor.Core.Local;
 
-public enum TodoGlanceKind { Today, Overdue }
+public enum TodoGlanceKind { DueToday, Overdue }

@@ -20,16 +20,16 @@ public static class ComposerValidation
     public static string? Validate(
         string kind,
         string body,
-        IReadOnlyList<string> choices,
+        IReadOnlyList<string>? choices,
         DateTimeOffset? expiresAt,
-        bool allowFreeText,
+        bool followUp,
         DateTimeOffset now)
     {
         if (string.IsNullOrWhiteSpace(body)) return BodyRequired;
         if (kind != "ask") return null;
 
         var normalized = (choices ?? Array.Empty<string>()).Select(c => c.Trim()).ToList();
-        if (!allowFreeText || normalized.Count != 0)
+        if (!followUp || normalized.Count != 0)
         {
             if (normalized.Any(string.IsNullOrEmpty) || normalized.Count < 2) return ChoicesRequired;
             if (normalized.Distinct(StringComparer.Ordinal).Count() != normalized.Count) return DuplicateChoice;

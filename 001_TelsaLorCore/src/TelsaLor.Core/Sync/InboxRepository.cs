@@ -46,7 +46,7 @@ public sealed class InboxRepository
         {
             Id = Guid.NewGuid().ToString(),
             Type = OutboxType.MarkAppRead,
-            Payload = new() { ["application_id"] = appId },
+            Payload = new Dictionary<string, string> { ["application_id"] = appId },
             CreatedAt = _clock(),
         });
         await TryPushAsync(ct).ConfigureAwait(false);
@@ -60,7 +60,7 @@ public sealed class InboxRepository
         {
             Id = Guid.NewGuid().ToString(),
             Type = OutboxType.DeleteMessages,
-            Payload = new() { ["message_ids"] = JsonSerializer.Serialize(messageIds) },
+            Payload = new Dictionary<string, string> { ["message_ids"] = JsonSerializer.Serialize(messageIds) },
             CreatedAt = _clock(),
         });
         await TryPushAsync(ct).ConfigureAwait(false);
@@ -78,7 +78,7 @@ public sealed class InboxRepository
         {
             Id = Guid.NewGuid().ToString(),
             Type = OutboxType.Unsubscribe,
-            Payload = new() { ["id"] = subscriptionId },
+            Payload = new Dictionary<string, string> { ["id"] = subscriptionId },
             CreatedAt = _clock(),
         });
         await TryPushAsync(ct).ConfigureAwait(false);

@@ -5,6 +5,16 @@ namespace TelsaLor.Core.Tray;
 /// <summary>A point in the desktop's logical (DIP) coordinate space.</summary>
 public readonly record struct TrayPoint(int X, int Y);
 
+/// <summary>A rectangle in the same space: the monitor's work area.</summary>
+public readonly record struct TrayRect(int X, int Y, int Width, int Height)
+{
+    public int Right => X + Width;
+    public int Bottom => Y + Height;
+}
+
+/// <summary>The flyout window's size in DIPs.</summary>
+public readonly record struct TraySize(int Width, int Height);
+
 /// <summary>
 /// Where to put the flyout so it opens next to the tray icon while staying
 /// fully on the screen. Pure arithmetic: the caller supplies the work area and the

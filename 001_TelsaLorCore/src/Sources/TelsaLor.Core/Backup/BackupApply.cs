@@ -46,7 +46,7 @@ public static class BackupApply
         foreach (var item in items)
         {
             var key = id(item);
-            if (mode == BackupMode.Delta)
+            if (mode == BackupMode.Merge)
             {
                 if (tombstones.TryGetValue(key, out var deletedAt) && deletedAt >= updatedAt(item)) { skipped++; continue; }
                 if (byId.TryGetValue(key, out var cur))

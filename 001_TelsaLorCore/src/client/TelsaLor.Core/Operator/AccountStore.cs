@@ -227,11 +227,7 @@ public static class AutoRefresh
     public static SilentFailure Classify(int? status)
         => status == 404 ? SilentFailure.ChannelGone : SilentFailure.Ignore;
 
-    // 화면 종류로 갱신 폭을 고른다: 전체 갱신은 인박스·채널 개요에만, 그 밖의 갱신은
-    // 설정 화면을 뺀 모든 화면에 적용한다.
+    // 화면 종류로 갱신 폭을 고른다: 주기·포커스 갱신은 설정 화면을 뺀 모든 화면에 적용한다.
     public static bool ShouldRefresh(ChannelScreenKind screen, RefreshScope scope) =>
-        scope == RefreshScope.FullOverview
-            ? screen is ChannelScreenKind.None or ChannelScreenKind.Inbox
-                or ChannelScreenKind.ChannelOverview
-            : screen is not ChannelScreenKind.Settings;
+        screen is not ChannelScreenKind.Settings;
 }

@@ -12,7 +12,11 @@ public sealed class HistoryPager
     private List<string?> _cursorStack = [null];
     private int _epoch;
 
-    public HistoryPager(ConsoleClient api) => _api = api;
+    public HistoryPager(ConsoleClient api, int pageSize)
+    {
+        _api = api;
+        PageSize = pageSize;
+    }
 
     public int PageSize { get; }
 
@@ -50,6 +54,9 @@ public sealed class HistoryPager
                 if (_nextCursor is null) return null;
                 cursor = _nextCursor;
                 break;
+            case PagerDirection.Current:
+                cursor = _cursorStack[^1];
+                break;
             default:
                 if (_cursorStack.Count <= 1) return null;
                 cursor = _cursorStack[^2];
@@ -83,6 +90,8 @@ public sealed class HistoryPager
                 case PagerDirection.Next:
                     _cursorStack.Add(cursor);
                     PageIndex++;
+                    break;
+                case PagerDirection.Current:
                     break;
                 default:
                     _cursorStack.RemoveAt(_cursorStack.Count - 1);

@@ -38,4 +38,4 @@ public sealed record InboxApplication(
     [property: JsonPropertyName("name")]
     string Name,
     [property: JsonPropertyName("icon")]
-    string Icon);
+    string? Icon);

@@ -11,7 +11,7 @@ public sealed record SendDraft(SendTarget Target, string Kind, string? Title, st
 
 public static class ConsoleSendBody
 {
-    public static string Build(SendDraft draft, DateTimeOffset? scheduledAt)
+    public static string Build(SendDraft draft, DateTimeOffset? scheduledAt = null)
     {
         var body = new JsonObject
         {
