@@ -37,7 +37,7 @@ public static class ImageBands
         };
         AutomationProperties.SetAutomationId(text, "ImageBandText");
         row.Children.Add(text);
-        if (kind == ImageFetchFailure.Unreachable && retry != null)
+        if (kind == ImageFetchFailure.Transient && retry != null)
         {
             var button = new HyperlinkButton { Content = "다시 시도", FontSize = 12, Padding = new Thickness(4, 0, 4, 0), VerticalAlignment = VerticalAlignment.Center };
             AutomationProperties.SetAutomationId(button, "ImageRetryButton");

@@ -129,7 +129,7 @@ public sealed partial class InboxPage : Page
             SourceAppId = _appId,
             SourceAppName = ChannelName,
             SourceAppIcon = SourceIcon(),
-        }, askReminder: true);
+        }, isDraft: true);
     }
 
     private static FeedCard? Card(object sender)
@@ -274,7 +274,7 @@ public sealed partial class InboxPage : Page
     public static string BandText(string messageId)
         => AttachmentImages.FailureOf(messageId) is { } failure ? ImageFetch.Text(failure) : "";
     public static Microsoft.UI.Xaml.Visibility VisRetry(string messageId)
-        => AttachmentImages.FailureOf(messageId) == ImageFetchFailure.Failed
+        => AttachmentImages.FailureOf(messageId) == ImageFetchFailure.Transient
             ? Microsoft.UI.Xaml.Visibility.Visible : Microsoft.UI.Xaml.Visibility.Collapsed;
     public static Microsoft.UI.Xaml.Visibility VisCaption(string messageId, string caption)
         => caption.Length > 0 && AttachmentImages.TryGet(messageId) is not null

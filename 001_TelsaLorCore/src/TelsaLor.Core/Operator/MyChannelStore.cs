@@ -365,7 +365,7 @@ public sealed class MyChannelStore
     public ComposerDraft? ComposerDraft { get; private set; }
 
     /// <summary>보내기 영역으로 이동 — 초안이 있으면 보내기 영역이 채우고, 대상이 있으면 그 대상으로 시작한다.</summary>
-    public void OpenComposer(IReadOnlyList<ConsoleSubscriber>? prefill, ComposerDraft? draft = null)
+    public void OpenComposer(IReadOnlyList<ConsoleSubscriber>? prefill = null, ComposerDraft? draft = null)
     {
         ComposerPrefill = prefill;
         ComposerDraft = draft;

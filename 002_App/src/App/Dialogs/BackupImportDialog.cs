@@ -52,7 +52,7 @@ public sealed partial class BackupImportDialog : ContentDialog
         SyncModeHint();
     }
 
-    private BackupMode Mode => ModeBox.SelectedIndex == 1 ? BackupMode.Replace : BackupMode.Append;
+    private BackupMode Mode => ModeBox.SelectedIndex == 1 ? BackupMode.Replace : BackupMode.Merge;
 
     private void OnModeChanged(object sender, SelectionChangedEventArgs e)
     {
@@ -61,7 +61,7 @@ public sealed partial class BackupImportDialog : ContentDialog
 
     private void SyncModeHint()
     {
-        ModeHint.Text = Mode == BackupMode.Append
+        ModeHint.Text = Mode == BackupMode.Merge
             ? "파일 쪽이 더 최신인 항목만 갱신하고, 없는 항목을 더합니다."
             : "고른 종류의 기존 항목을 파일 내용으로 대체합니다. 고르지 않은 종류는 그대로 둡니다.";
     }
@@ -177,7 +177,7 @@ public sealed partial class BackupImportDialog : ContentDialog
         {
             return ex.Error switch
             {
-                BackupDecodeError.NewerVersion =>
+                BackupDecodeError.UnsupportedVersion =>
                     $"이 파일(버전 {ex.Version})은 더 새 버전의 앱이 만든 것입니다. 앱을 업데이트해 주세요.",
                 BackupDecodeError.TooLarge => "파일이 너무 큽니다. TelsaLor 백업이 맞는지 확인해 주세요.",
                 _ => "TelsaLor 백업 파일이 아닙니다.",

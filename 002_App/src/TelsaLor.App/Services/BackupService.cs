@@ -91,7 +91,7 @@ public static class BackupService
             s => AppServices.Api.SubscribeAsync(s.SubscribeCode, s.ExternalId), progress, ct)
             .ConfigureAwait(false);
 
-        if (rows.Any(r => r.Outcome == SubscriptionImportOutcome.Imported))
+        if (rows.Any(r => r.Outcome == SubscriptionImportOutcome.Subscribed))
         {
             try
             {
@@ -112,9 +112,9 @@ public static class BackupService
         try
         {
             await AppServices.Api.SubscribeAsync(
-                row.SubscribeCode, row.ExternalId, confirmPending: true);
+                row.SubscribeCode, row.ExternalId, confirmDuplicate: true);
             await AppServices.Sync.SyncAsync();
-            return SubscriptionImportOutcome.Imported;
+            return SubscriptionImportOutcome.Subscribed;
         }
         catch (Exception ex)
         {

@@ -25,10 +25,10 @@ public partial class SubscriptionResultRow : ObservableObject
     {
         SubscriptionImportOutcome.Subscribed => "구독됨",
         SubscriptionImportOutcome.AlreadySubscribed => "이미 구독 중",
-        SubscriptionImportOutcome.Taken => "다른 기기에 등록된 아이디입니다 — 「구독 채널 ＋」에서 다른 아이디로 시도하세요",
-        SubscriptionImportOutcome.PendingConflict => "아이디가 다른 기기에도 있습니다",
-        SubscriptionImportOutcome.Unregistered => "아이디가 필요합니다 — 「구독 채널 ＋」에서 코드로 구독하세요",
-        SubscriptionImportOutcome.Expired => "코드가 만료됐습니다",
+        SubscriptionImportOutcome.DuplicateId => "다른 기기에 등록된 아이디입니다 — 「구독 채널 ＋」에서 다른 아이디로 시도하세요",
+        SubscriptionImportOutcome.DuplicateConfirmable => "아이디가 다른 기기에도 있습니다",
+        SubscriptionImportOutcome.IdRequired => "아이디가 필요합니다 — 「구독 채널 ＋」에서 코드로 구독하세요",
+        SubscriptionImportOutcome.CodeGone => "코드가 만료됐습니다",
         SubscriptionImportOutcome.DuplicateInFile => "파일에 두 번 실려 한 번만 처리",
         _ => "실패 — 네트워크를 확인해 주세요",
     };

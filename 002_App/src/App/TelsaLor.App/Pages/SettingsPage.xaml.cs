@@ -78,7 +78,7 @@ public sealed partial class SettingsPage : Page
         AccentCurrentText.Text = choice.Kind == TelsaLor.Core.Appearance.AccentKind.System ? "Windows 강조색 (기본)" : choice.Name;
         AccentSwatches.Children.Clear();
         foreach (var p in TelsaLor.Core.Appearance.AccentPalette.Presets)
-            AccentSwatches.Children.Add(Swatch(p, choice.Kind == TelsaLor.Core.Appearance.AccentKind.Manual && choice.Stored == p.Key));
+            AccentSwatches.Children.Add(Swatch(p, choice.Kind == TelsaLor.Core.Appearance.AccentKind.Preset && choice.Stored == p.Key));
     }
 
     FrameworkElement Swatch(TelsaLor.Core.Appearance.AccentPreset p, bool selected)
@@ -107,7 +107,7 @@ public sealed partial class SettingsPage : Page
         return new Border
         {
             Padding = new Thickness(2), CornerRadius = new CornerRadius(6), BorderThickness = new Thickness(2),
-            BorderBrush = selected ? ThemeRes.Current["TextFillColorPrimaryBrush"] : new SolidColorBrush(Microsoft.UI.Colors.Transparent),
+            BorderBrush = selected ? (Brush)ThemeRes.Current["TextFillColorPrimaryBrush"] : new SolidColorBrush(Microsoft.UI.Colors.Transparent),
             Child = btn,
         };
     }

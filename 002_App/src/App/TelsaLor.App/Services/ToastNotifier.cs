@@ -21,21 +21,21 @@ public static class ToastNotifier
                 .AddText(content.Body)
                 .SetTag(content.Tag);
 
-            foreach (var (key, value) in new ToastArgs(ToastAction.Show, content.Tag, content.AppId, null).ToArguments())
+            foreach (var (key, value) in new ToastArgs(ToastAction.Open, content.Tag, content.AppId, null).ToArguments())
                 builder.AddArgument(key, value);
 
             if (content.WantsText)
             {
                 builder.AddTextBox(TextBoxId, "응답을 입력하세요", "");
                 var act = new AppNotificationButton(Xml("전송")).SetInputId(TextBoxId);
-                foreach (var (key, value) in new ToastArgs(ToastAction.Reply, content.Tag, content.AppId, null).ToArguments())
+                foreach (var (key, value) in new ToastArgs(ToastAction.ReplyText, content.Tag, content.AppId, null).ToArguments())
                     act.AddArgument(key, value);
                 builder.AddButton(act);
             }
             foreach (var choice in content.Choices)
             {
                 var b = new AppNotificationButton(Xml(choice));
-                foreach (var (key, value) in new ToastArgs(ToastAction.Choice, content.Tag, content.AppId, choice).ToArguments())
+                foreach (var (key, value) in new ToastArgs(ToastAction.Reply, content.Tag, content.AppId, choice).ToArguments())
                     b.AddArgument(key, value);
                 builder.AddButton(b);
             }

@@ -336,9 +336,9 @@ public sealed partial class ChannelResponseView : UserControl
                 FontSize = 12,
                 TextTrimming = TextTrimming.CharacterEllipsis,
                 Foreground = (Brush)ThemeRes.Current[
-                    tone == StatusTone.Success ? "SuccessTextBrush"
-                        : tone == StatusTone.Warning ? "WarningTextBrush"
-                        : tone == StatusTone.Critical ? "SystemFillColorCriticalBrush"
+                    tone == StatusTone.Good ? "SuccessTextBrush"
+                        : tone == StatusTone.Warn ? "WarningTextBrush"
+                        : tone == StatusTone.Bad ? "SystemFillColorCriticalBrush"
                         : "TextFillColorSecondaryBrush"],
             };
         }

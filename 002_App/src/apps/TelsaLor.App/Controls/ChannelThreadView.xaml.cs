@@ -45,7 +45,7 @@ public sealed partial class ChannelThreadView : UserControl
                     : AttachmentImages.FailureOf(turn.MessageId) switch
                     {
                         ImageFetchFailure.Gone => 'G',
-                        ImageFetchFailure.Blocked => 'T',
+                        ImageFetchFailure.Transient => 'T',
                         _ => 'L',
                     });
         }

@@ -48,7 +48,7 @@ public static class CredentialStore
         if (!CredRead(target, CRED_TYPE_GENERIC, 0, out var ptr))
         {
             var err = Marshal.GetLastWin32Error();
-            if (err != ERROR_NOT_FOUND) CrashLog.Write($"CredRead({target}) failed: {err}");
+            if (err != ERROR_NOT_FOUND) CrashLog.Note("credentials", $"CredRead({target}) failed: {err}");
             return null;
         }
         try
@@ -85,7 +85,7 @@ public static class CredentialStore
                 UserName = user_ptr
             };
             var ok = CredWrite(ref cred, 0);
-            if (!ok) CrashLog.Write($"CredWrite({target}) failed: {Marshal.GetLastWin32Error()}");
+            if (!ok) CrashLog.Note("credentials", $"CredWrite({target}) failed: {Marshal.GetLastWin32Error()}");
             return ok;
         }
         finally
@@ -102,7 +102,7 @@ public static class CredentialStore
         if (!CredDelete(target, CRED_TYPE_GENERIC, 0))
         {
             var err = Marshal.GetLastWin32Error();
-            if (err != ERROR_NOT_FOUND) CrashLog.Write($"CredDelete({target}) failed: {err}");
+            if (err != ERROR_NOT_FOUND) CrashLog.Note("credentials", $"CredDelete({target}) failed: {err}");
         }
     }
 }

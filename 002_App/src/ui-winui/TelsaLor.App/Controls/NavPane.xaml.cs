@@ -123,7 +123,7 @@ public sealed partial class NavPane : UserControl
     private void OnChannelRowClick(object sender, RoutedEventArgs e)
     {
         if ((sender as FrameworkElement)?.DataContext is not ChannelItem item) return;
-        var kind = ViewModel.MyChannels.Contains(item) ? NavKind.MyChannel : NavKind.SubscribedChannel;
+        var kind = ViewModel.MyChannels.Contains(item) ? NavKind.MyChannel : NavKind.Subscription;
         ViewModel.Selection = new NavSelection(kind, item.Id);
     }
 

@@ -48,14 +48,14 @@ public sealed partial class AttachmentRow : UserControl
         Spinner.IsActive = a.Kind is AttachmentKind.Preparing or AttachmentKind.Uploading;
         Spinner.Visibility = Spinner.IsActive ? Visibility.Visible : Visibility.Collapsed;
         RetryButton.Visibility = a.Kind == AttachmentKind.Failed && canUpload ? Visibility.Visible : Visibility.Collapsed;
-        ClearButton.Visibility = a.Kind is AttachmentKind.Ready or AttachmentKind.Failed or AttachmentKind.LinkOnly ? Visibility.Visible : Visibility.Collapsed;
+        ClearButton.Visibility = a.Kind is AttachmentKind.Ready or AttachmentKind.Failed or AttachmentKind.Linked ? Visibility.Visible : Visibility.Collapsed;
         StateText.Foreground = (Brush)ThemeRes.Current[a.Kind == AttachmentKind.Failed ? "SystemFillColorCriticalBrush" : "TextFillColorSecondaryBrush"];
         StateText.Text = a.Kind switch
         {
             AttachmentKind.Preparing => "이미지를 준비하는 중…",
             AttachmentKind.Uploading => "올리는 중…",
             AttachmentKind.Ready when a.Prepared is { } p => $"{p.DisplayName} · {p.Kilobytes}KB · {p.PixelWidth}×{p.PixelHeight}",
-            AttachmentKind.LinkOnly => a.Url ?? "",
+            AttachmentKind.Linked => a.Url ?? "",
             AttachmentKind.Failed => a.Error ?? "첨부하지 못했습니다.",
             _ => "",
         };

@@ -14,7 +14,7 @@ public static class AccountFlow
         string? signupSource = null)
     {
         var outcome = start;
-        while (outcome is AccountDialogOutcome.Failed or AccountDialogOutcome.WantsLogin)
+        while (outcome is AccountDialogOutcome.WantsSignup or AccountDialogOutcome.WantsLogin)
         {
             outcome = outcome == AccountDialogOutcome.WantsLogin
                 ? await LoginDialog.ShowAsync(root)

@@ -17,7 +17,7 @@ public static class IconLabel
             // 20px 기준으로 그린 경로를 받아 Viewbox로 크기를 맞춘다.
             Width = 20,
             Height = 20,
-            Data = (Geometry)Markup.XamlBindingHelper.ConvertValue(
+            Data = (Geometry)Microsoft.UI.Xaml.Markup.XamlBindingHelper.ConvertValue(
                 typeof(Geometry), path),
         };
         if (foreground != null)
