@@ -14,6 +14,9 @@ using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 
+/// <summary>아이콘을 받아 둘 채널 하나: 채널 ID와 서버의 아이콘 값.</summary>
+public sealed record AvatarRef(string AppId, string? Icon);
+
 public static class AvatarImages
 {
     private static readonly HttpClient Http = new() { Timeout = TimeSpan.FromSeconds(15) };
