@@ -26,6 +26,7 @@ public static class TelsaLorServer
         });
         DeviceApi.Map(app, state);
         ConsoleApi.Map(app.MapGroup("v1/console"), state);
+        ReleaseManifest.Map(app);
         app.MapFallback(() => Http.Error(new ApiError(404, "not_found", "없는 경로입니다.")));
         return app;
     }

@@ -67,6 +67,29 @@ public sealed partial class ComposerDialog
         UpdatePreview();
     }
 
+    /// <summary>다시 보내기·결과 안내 초안으로 양식을 채운다. 이미지는 스토어가 초안을 열 때 이미 붙였다.</summary>
+    void SeedFromDraft(ComposerDraft d)
+    {
+        var ask = d.Kind == "ask";
+        KindAsk.IsChecked = ask;
+        KindNotify.IsChecked = !ask;
+        TitleBox.Text = d.Title ?? "";
+        BodyBox.Text = d.Body;
+        if (!ask) return;
+        // 선택지가 없던 질문은 자유 응답으로 받았다.
+        WantsChoicesSwitch.IsOn = d.Choices.Count > 0;
+        while (_choiceBoxes.Count < Math.Min(d.Choices.Count, 6)) AddChoiceBox();
+        for (var i = 0; i < _choiceBoxes.Count && i < d.Choices.Count; i++)
+            _choiceBoxes[i].Text = d.Choices[i];
+        if (d.ExpiresAt is { } expires)
+        {
+            var local = expires.ToLocalTime();
+            DeadlineSwitch.IsOn = true;
+            DeadlineDate.Date = local;
+            DeadlineTime.Time = local.TimeOfDay;
+        }
+    }
+
     void OnStoreChanged(object? sender, EventArgs e)
     {
         DispatcherQueue.TryEnqueue(() => { Attachment.Render(); UpdatePreview(); UpdateSendEnabled(); });

@@ -23,6 +23,57 @@ public sealed partial class DDayEditDialog : ContentDialog
         LunarMonthBox.ItemsSource = Enumerable.Range(1, 12).ToList();
     }
 
+    /// <summary>
+    /// 편집할 디데이(없으면 새 디데이)로 입력 칸을 채운다. 채우는 동안에는 변경 처리기가 돌지 않게 막는다.
+    /// </summary>
+    private void Load(LocalDDay? dday, bool isDraft)
+    {
+        _loading = true;
+        _editing = dday;
+        Title = dday == null ? "새 디데이" : isDraft ? "디데이로 저장" : "디데이 편집";
+
+        var now = DateTimeOffset.Now;
+        var date = (dday?.Date ?? now).ToLocalTime();
+
+        TitleBox.Text = dday?.Title ?? "";
+        CalendarBox.SelectedIndex = dday?.IsLunar == true ? 1 : 0;
+        RepeatBox.SelectedIndex = dday?.RepeatRule switch
+        {
+            DDayRepeatRule.Weekly => 1,
+            DDayRepeatRule.Monthly => 2,
+            DDayRepeatRule.Yearly => 3,
+            _ => 0,
+        };
+        SolarDate.Date = date;
+        LastDaySwitch.IsOn = dday?.IsMonthlyLastDay ?? false;
+
+        // 음력 칸: 저장된 음력 날짜, 없으면 기준일을 음력으로 바꾼 값.
+        var converted = KoreanLunarTable.SolarToLunar(date.Year, date.Month, date.Day);
+        var lunarYear = dday?.LunarYear ?? converted?.Year ?? date.Year;
+        var lunarMonth = dday?.LunarMonth ?? converted?.Month ?? 1;
+        var lunarDay = dday?.LunarDay ?? converted?.Day ?? 1;
+        LunarYearBox.Value = lunarYear;
+        LunarMonthBox.SelectedIndex = Math.Clamp(lunarMonth, 1, 12) - 1;
+        LeapSwitch.IsOn = dday?.IsLeapMonth ?? converted?.IsLeap ?? false;
+
+        var reminder = dday?.ReminderAt?.ToLocalTime();
+        ReminderSwitch.IsOn = reminder != null;
+        ReminderTime.Time = reminder?.TimeOfDay ?? TimeSpan.FromHours(9);
+        var leads = dday?.EffectiveLeadDays ?? [0];
+        Lead0.IsChecked = leads.Contains(0);
+        Lead1.IsChecked = leads.Contains(1);
+        Lead2.IsChecked = leads.Contains(2);
+        Lead3.IsChecked = leads.Contains(3);
+        Lead7.IsChecked = leads.Contains(7);
+
+        SymbolGrid.SelectedIndex = Math.Max(0, Array.IndexOf(DDaySymbols.All, dday?.DisplaySymbol ?? DDaySymbols.Default));
+
+        RebuildLunarDays(lunarDay);
+        _loading = false;
+        Sync();
+        IsPrimaryButtonEnabled = TitleBox.Text.Trim().Length > 0;
+    }
+
     private bool IsLunar => CalendarBox.SelectedIndex == 1;
 
     private DDayRepeatRule? Repeat => RepeatBox.SelectedIndex switch
