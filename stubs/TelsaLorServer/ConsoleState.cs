@@ -52,7 +52,7 @@ public sealed partial class ServerState
     private readonly Dictionary<string, (string Code, DateTimeOffset SentAt, DateTimeOffset ExpiresAt)> _signups = new(StringComparer.Ordinal);
     private readonly List<ReleaseReq> _releases = [];
     private readonly List<ScheduledSend> _scheduled = [];
-    private readonly Dictionary<string, byte[]> _images = new(StringComparer.Ordinal);
+    private readonly Dictionary<string, (byte[] Bytes, DateTimeOffset ExpiresAt)> _images = new(StringComparer.Ordinal);
 
     /// <summary>
     /// 계정의 요금제를 바꾼다 — 결제의 대역. 엔드포인트·설정·날짜로는 바꿀 수 없고,
@@ -459,13 +459,20 @@ public sealed partial class ServerState
             throw new ApiError(400, "invalid_image", "JPEG 이미지만 올릴 수 있습니다.");
         if (jpeg.Length > 2 * 1024 * 1024) throw new ApiError(413, "too_large", "이미지는 2MB 이하만 올릴 수 있습니다.");
         var id = NewId("img");
-        _images[id] = jpeg;
+        _images[id] = (jpeg, Now.AddDays(RetentionDays));
         acc.ImagesUsed++;
         return id;
     });
 
+    /// <summary>올린 이미지. 보관 기간(<see cref="RetentionDays"/>)이 지나면 410.</summary>
     public byte[] Image(string id) => Locked(() =>
-        _images.TryGetValue(id, out var bytes) ? bytes : throw new ApiError(404, "not_found", "이미지가 없습니다."));
+        !_images.TryGetValue(id, out var image) ? throw new ApiError(404, "not_found", "이미지가 없습니다.")
+        : image.ExpiresAt <= Now ? throw new ApiError(410, "gone", "보관 기간이 지난 이미지입니다.")
+        : image.Bytes);
+
+    /// <summary>메시지에 붙은 이미지 주소가 여기 올린 것이면 그 만료 시각.</summary>
+    private DateTimeOffset? ImageExpiresAt(string? url)
+        => url is not null && _images.TryGetValue(url[(url.LastIndexOf('/') + 1)..], out var image) ? image.ExpiresAt : null;
 
     private static ApiError PlanExpired() =>
         new(403, "plan_expired", "무료 체험이 끝나 발송이 막혀 있습니다. 콘솔에서 플랜을 선택해 주세요.") { Feature = "send" };

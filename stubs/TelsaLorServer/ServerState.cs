@@ -239,7 +239,8 @@ public sealed partial class ServerState
         var ch = _channels[m.ChannelId];
         var state = m.Kind != "ask" ? null : d.RepliedAt is not null ? "answered" : m.ExpiresAt <= Now ? "expired" : "none";
         return new InboxItem(m.Id, m.Kind, m.Title, m.Body, null, m.Image, null, m.Priority, m.ExpiresAt, m.CreatedAt,
-            d.ReadAt, state, m.Choices, m.RootId, d.AckAt, d.Choice ?? d.ReplyBody, new InboxApplication(ch.Id, ch.Name, ch.Icon));
+            d.ReadAt, state, m.Choices, m.RootId, d.AckAt, d.Choice ?? d.ReplyBody, new InboxApplication(ch.Id, ch.Name, ch.Icon),
+            ImageExpiresAt(m.Image));
     }
 
     public void MarkAppRead(Device dev, string? appId) => Locked(() =>

@@ -87,7 +87,7 @@ public class AppearanceAndImagesTests : IDisposable
     }
 
     [Fact]
-    public async Task Message_image_is_fetched_into_the_cache()
+    public async Task Message_image_is_fetched_into_the_cache_and_gone_after_it_expires()
     {
         await using var s = await StartAsync();
         var op = s.Operator();
@@ -105,6 +105,10 @@ public class AppearanceAndImagesTests : IDisposable
         var cache = new ImageCache(_dir);
         Assert.Null(await FetchAsync(cache, item.MessageId, item.Image!));
         Assert.Equal(jpeg, File.ReadAllBytes(cache.PathFor(item.MessageId)));
+
+        Assert.NotNull(item.ImageExpiresAt);
+        s.State.Advance(item.ImageExpiresAt!.Value - DateTimeOffset.UtcNow + TimeSpan.FromMinutes(1));
+        Assert.Equal(ImageFetchFailure.Gone, await FetchAsync(new ImageCache(_dir + "-2"), item.MessageId, item.Image!));
     }
 
     /// <summary>앱의 첨부 이미지 받기와 같은 순서: 받으면 캐시에 두고, 못 받으면 상태 코드로 분류한다.</summary>
