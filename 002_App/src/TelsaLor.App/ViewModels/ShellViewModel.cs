@@ -104,6 +104,7 @@ public partial class ShellViewModel : ObservableObject
         MarkSelected();
         RefreshBadges();
         ApplyIcons();
+        FilterChannels(_query);
         ReloadLabels();
     }
 
@@ -167,8 +168,12 @@ public partial class ShellViewModel : ObservableObject
 
     public string? MyChannelName(string appId) => MyChannels.FirstOrDefault(c => c.Id == appId)?.Name;
 
+    /// <summary>검색 상자의 검색어 — 목록을 다시 만든 뒤에도 다시 건다.</summary>
+    private string _query = "";
+
     public void FilterChannels(string query)
     {
+        _query = query;
         var q = query.Trim();
         foreach (var item in MyChannels.Concat(Subscriptions))
             item.IsShown = q.Length == 0 || item.Name.Contains(q, StringComparison.CurrentCultureIgnoreCase);

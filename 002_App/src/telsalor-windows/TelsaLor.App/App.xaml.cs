@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using TelsaLor.App.Services;
@@ -15,6 +16,9 @@ public partial class App : Application
     public static DispatcherQueue DispatcherQueue { get; private set; } = null!;
     public static TrayHost? Tray { get; private set; }
 
+    [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+    private static extern int SetCurrentProcessExplicitAppUserModelID(string appId);
+
     public App()
     {
         InitializeComponent();
@@ -23,12 +27,17 @@ public partial class App : Application
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)
     {
+        // 패키지 없이 실행하면 알림(예약 리마인더 포함)이 쓰는 id를 프로세스에도 준다.
+        if (!AppIdentity.IsPackaged)
+            SetCurrentProcessExplicitAppUserModelID(ToastNotifiers.UnpackagedAppId);
         ToastRouter.Register();
 
         Window = new MainWindow();
         WindowHandle = WinRT.Interop.WindowNative.GetWindowHandle(Window);
         DispatcherQueue = Window.DispatcherQueue;
         Tray = new TrayHost(Window);
+        // 절전에서 깨어나면 받은편지함을 바로 당겨 온다.
+        PowerResumeWatcher.Resumed += () => _ = AppServices.Poller.RefreshNowAsync();
 
         if (Environment.GetCommandLineArgs().Contains("--quiet-start"))
             Window.StartHidden();

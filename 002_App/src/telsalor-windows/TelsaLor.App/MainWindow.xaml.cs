@@ -69,6 +69,8 @@ public sealed partial class MainWindow : Window
         ViewModel.SelectionChanged += (_, s) => Navigate(s);
         ViewModel.ReloadChannels();
         ViewModel.EnsureValidSelection();
+        // 처음 선택(D-day)은 바뀌지 않아 SelectionChanged가 없다 — 한 번 직접 연다.
+        Navigate(ViewModel.Selection);
 
         AppServices.Store.Changed += (_, _) => DispatcherQueue.TryEnqueue(() =>
         {
