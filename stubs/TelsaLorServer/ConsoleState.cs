@@ -11,7 +11,7 @@ namespace TelsaLor.Server;
 
 public sealed class Account
 {
-    public string Id = "", Email = "", PasswordHash = "", Plan = "starter";
+    public string Id = "", Email = "", Password = "", Plan = "starter";
     public DateTimeOffset CreatedAt;
     public int ImagesUsed;
 }
@@ -37,8 +37,6 @@ public sealed record PlanRules(bool FollowUp, bool Scheduled, int ImageQuota, in
     public static PlanRules For(string plan) => plan switch
     {
         "standard" => new(true, true, 100, 1_000),
-        "professional" => new(true, true, 1_000, 10_000),
-        "max" => new(true, true, 10_000, 100_000),
         "expired" => new(false, false, 0, 0),
         _ => new(false, false, 0, 100),
     };
@@ -46,7 +44,7 @@ public sealed record PlanRules(bool FollowUp, bool Scheduled, int ImageQuota, in
 
 public sealed partial class ServerState
 {
-    private static readonly string[] Plans = ["starter", "standard", "professional", "max", "expired"];
+    private static readonly string[] Plans = ["starter", "standard", "expired"];
     private readonly Dictionary<string, Account> _accounts = new(StringComparer.Ordinal);
     private readonly Dictionary<string, string> _sessions = new(StringComparer.Ordinal);
     private readonly Dictionary<string, (string Code, DateTimeOffset SentAt, DateTimeOffset ExpiresAt)> _signups = new(StringComparer.Ordinal);
@@ -122,7 +120,7 @@ public sealed partial class ServerState
 
     private Account NewAccount(string email, string password)
     {
-        var acc = new Account { Id = NewId("acct"), Email = email, PasswordHash = Hash(password), CreatedAt = Now };
+        var acc = new Account { Id = NewId("acct"), Email = email, Password = password, CreatedAt = Now };
         _accounts[acc.Id] = acc;
         return acc;
     }
@@ -130,7 +128,7 @@ public sealed partial class ServerState
     public (ConsoleAccount Account, string Session) Login(ConsoleLoginRequest? req) => Locked(() =>
     {
         var acc = AccountByEmail(req?.Email ?? "");
-        if (acc is null || !Verify(req!.Password ?? "", acc.PasswordHash))
+        if (acc is null || req!.Password != acc.Password)
             throw new ApiError(401, "invalid_credentials", "이메일 또는 비밀번호가 올바르지 않습니다.");
         return (Public(acc), NewSession(acc));
     });
@@ -157,20 +155,6 @@ public sealed partial class ServerState
         var token = Token();
         _sessions[token] = acc.Id;
         return token;
-    }
-
-    private static string Hash(string password)
-    {
-        var salt = RandomNumberGenerator.GetBytes(16);
-        var key = Rfc2898DeriveBytes.Pbkdf2(password, salt, 1000, HashAlgorithmName.SHA256, 32);
-        return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(key);
-    }
-
-    private static bool Verify(string password, string stored)
-    {
-        var parts = stored.Split(':');
-        var key = Rfc2898DeriveBytes.Pbkdf2(password, Convert.FromBase64String(parts[0]), 1000, HashAlgorithmName.SHA256, 32);
-        return CryptographicOperations.FixedTimeEquals(key, Convert.FromBase64String(parts[1]));
     }
 
     // ----- 채널 -----

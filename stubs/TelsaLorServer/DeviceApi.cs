@@ -25,7 +25,7 @@ internal static class DeviceApi
         });
 
         app.MapGet("v1/inbox", (HttpContext c) => Ok(s.Inbox(Dev(c), Limit(c, 50), Query(c, "cursor"),
-            Query(c, "sync_cursor"), Query(c, "app"), Query(c, "q"))));
+            Query(c, "sync_cursor"), Query(c, "app"))));
         app.MapPost("v1/inbox/read", Async(async c =>
         {
             var dev = Dev(c);

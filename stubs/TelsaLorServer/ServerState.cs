@@ -208,13 +208,13 @@ public sealed partial class ServerState
     /// 받은편지함. <paramref name="syncCursor"/>가 있으면 그 뒤에 생기거나 바뀐 항목을 변경 순으로
     /// (없으면 sync_cursor null), 없으면 최신순 페이지와 지금의 변경 순번을 sync_cursor로 준다.
     /// </summary>
-    public InboxResponse Inbox(Device dev, int limit, string? cursor, string? syncCursor, string? app, string? q) => Locked(() =>
+    public InboxResponse Inbox(Device dev, int limit, string? cursor, string? syncCursor, string? app) => Locked(() =>
     {
         limit = Math.Clamp(limit, 1, 100);
         var horizon = Now.AddDays(-RetentionDays);
         var mine = _messages.Where(m => m.CreatedAt >= horizon && (app is null || m.ChannelId == app))
             .SelectMany(m => m.Deliveries)
-            .Where(d => d.Sub.DeviceId == dev.Id && !d.Deleted && (q is null || Matches(d.Message, q)));
+            .Where(d => d.Sub.DeviceId == dev.Id && !d.Deleted);
         if (syncCursor is not null)
         {
             var since = ParseCursor(syncCursor);
@@ -229,9 +229,6 @@ public sealed partial class ServerState
         return new InboxResponse(page.Select(Item).ToList(), RetentionDays,
             more ? page[^1].Message.Seq.ToString() : null, _change.ToString());
     });
-
-    private static bool Matches(Message m, string q) =>
-        m.Body.Contains(q, StringComparison.OrdinalIgnoreCase) || m.Title?.Contains(q, StringComparison.OrdinalIgnoreCase) == true;
 
     private InboxItem Item(Delivery d)
     {

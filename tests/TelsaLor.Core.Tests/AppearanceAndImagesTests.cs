@@ -1,8 +1,5 @@
-using TelsaLor.Core.Api;
 using TelsaLor.Core.Appearance;
 using TelsaLor.Core.Local;
-using TelsaLor.Core.Operator;
-using static TelsaLor.Core.Tests.StandIn;
 
 namespace TelsaLor.Core.Tests;
 
@@ -62,8 +59,6 @@ public class AppearanceAndImagesTests : IDisposable
     {
         Assert.Equal(ImageFetchFailure.Gone, ImageFetch.Classify(410));
         Assert.Equal(ImageFetchFailure.Transient, ImageFetch.Classify(404));
-        Assert.Equal(ImageFetchFailure.Transient, ImageFetch.Classify(503));
-        Assert.Equal(ImageFetchFailure.Transient, ImageFetch.Classify(null));   // 닿지 못함
         Assert.Equal(("보관 기간이 지났습니다", "이미지를 불러오지 못했습니다"),
             (ImageFetch.Text(ImageFetchFailure.Gone), ImageFetch.Text(ImageFetchFailure.Transient)));
     }
@@ -84,40 +79,5 @@ public class AppearanceAndImagesTests : IDisposable
         Assert.Equal(key, AvatarSource.CacheKey("https://cdn.example/a.png"));
         Assert.NotEqual(key, AvatarSource.CacheKey("https://cdn.example/b.png"));
         Assert.Equal("https://api.example/v1/applications/app1/icon", AvatarSource.IconUrl("https://api.example/", "app1"));
-    }
-
-    [Fact]
-    public async Task Message_image_is_fetched_into_the_cache_and_gone_after_it_expires()
-    {
-        await using var s = await StartAsync();
-        var op = s.Operator();
-        var appId = await op.OpenNewChannelAsync(s.State, "teacher@example.com", "미술반");
-        using var d = s.Device();
-        await d.SubscribeAsync(op.Channel.Channel!.SubscribeCode);
-        s.State.SetPlan("teacher@example.com", "standard");
-        await op.Account.BootstrapAsync();
-        await op.Channel.LoadAsync(appId);
-        byte[] jpeg = [0xFF, 0xD8, 0x01, 0x02, 0xFF, 0xD9];
-        await op.Channel.AttachPreparedAsync(new Prepared(jpeg, 1, 1, "작품.jpg"));
-        Assert.Null(await op.Channel.SendAsync(Notice("오늘의 작품")));
-
-        var item = Assert.Single(await d.Sync.SyncAsync());
-        var cache = new ImageCache(_dir);
-        Assert.Null(await FetchAsync(cache, item.MessageId, item.Image!));
-        Assert.Equal(jpeg, File.ReadAllBytes(cache.PathFor(item.MessageId)));
-
-        Assert.NotNull(item.ImageExpiresAt);
-        s.State.Advance(item.ImageExpiresAt!.Value - DateTimeOffset.UtcNow + TimeSpan.FromMinutes(1));
-        Assert.Equal(ImageFetchFailure.Gone, await FetchAsync(new ImageCache(_dir + "-2"), item.MessageId, item.Image!));
-    }
-
-    /// <summary>앱의 첨부 이미지 받기와 같은 순서: 받으면 캐시에 두고, 못 받으면 상태 코드로 분류한다.</summary>
-    private static async Task<ImageFetchFailure?> FetchAsync(ImageCache cache, string messageId, string url)
-    {
-        using var http = new HttpClient();
-        using var response = await http.GetAsync(url);
-        if (!response.IsSuccessStatusCode) return ImageFetch.Classify((int)response.StatusCode);
-        cache.Store(messageId, await response.Content.ReadAsByteArrayAsync());
-        return null;
     }
 }

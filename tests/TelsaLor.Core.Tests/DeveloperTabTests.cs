@@ -88,7 +88,7 @@ public class DeveloperTabTests
     }
 
     [Fact]
-    public async Task Key_card_shows_the_sample_then_masks_and_reveals_and_asks_for_login_when_the_session_ends()
+    public async Task Key_card_shows_the_sample_then_masks_and_reveals_refuses_an_expired_plan_and_asks_for_login_when_the_session_ends()
     {
         await using var s = await StartAsync();
         var op = s.Operator();
@@ -112,6 +112,13 @@ public class DeveloperTabTests
         Assert.Equal(DevKeyState.Loaded, dev.State);
         Assert.Equal(key, dev.DisplayKey(reveal: true));
         Assert.Equal("briraria_live_••••••" + key[^4..], dev.DisplayKey(reveal: false));
+        Assert.Equal(op.Account.Channels[0].ApiKeyMasked, dev.DisplayKey(reveal: false));
+
+        // 요금제가 끝났으면 키를 받지 못하고 요금제 안내를 보인다.
+        s.State.SetPlan("dev@example.com", "expired");
+        dev.DropKey();
+        await dev.EnsureKeyAsync();
+        Assert.Equal((DevKeyState.Failed, true), (dev.State, dev.NoticeIsPlan));
 
         // 서버 쪽 세션이 끝났으면 401 — 로그인을 다시 청한다.
         s.State.Logout(op.Session.Session);

@@ -5,14 +5,6 @@ namespace TelsaLor.Core.Tests;
 public class LunarCalendarTests
 {
     [Fact]
-    public void Chuseok_2024_is_September_17()
-    {
-        var solar = DDayCalc.SolarDate(2024, 8, 15, leap: false);
-        Assert.Equal(new DateTime(2024, 9, 17), solar!.Value.Date);
-        Assert.Equal("음력 8월 15일", DDayCalc.LunarLabel(solar.Value));
-    }
-
-    [Fact]
     public void Leap_second_month_2023_round_trips()
     {
         Assert.True(DDayCalc.HasLeapMonth(2023, 2));

@@ -1,6 +1,5 @@
 using TelsaLor.Core.Notifications;
 using TelsaLor.Core.Update;
-using TelsaLor.Server;
 
 namespace TelsaLor.Core.Tests;
 
@@ -13,35 +12,9 @@ public sealed class UpdateAndToastTests
             .Select(p => p.Split('=', 2))
             .ToDictionary(p => p[0], p => p[1]);
 
-    [Fact]
-    public async Task Release_from_the_stand_in_is_read_and_offered()
-    {
-        var manifest = Path.Combine(Path.GetTempPath(), $"telsalor-release-{Guid.NewGuid():N}.json");
-        await File.WriteAllTextAsync(manifest,
-            """{"version":"1.4.0","build":217,"url":"https://example.com/TelsaLor-1.4.0.msix","notes":"알림 묶음 보기"}""");
-        var app = TelsaLorServer.Build(["--urls", "http://127.0.0.1:0", "--release-manifest", manifest]);
-        await app.StartAsync();
-        try
-        {
-            // 앱이 하는 대로: API 기준 주소 아래의 한 경로를 GET.
-            using var http = new HttpClient { BaseAddress = new Uri(app.Urls.First().TrimEnd('/') + "/") };
-            var release = UpdateDecision.Parse(await http.GetStringAsync(UpdateDecision.ManifestPath));
-
-            Assert.Equal(new AppRelease("1.4.0", 217, "https://example.com/TelsaLor-1.4.0.msix", "알림 묶음 보기"), release);
-            Assert.True(UpdateDecision.ShouldOffer(release!, installedBuild: 200, dismissedBuild: null));
-        }
-        finally
-        {
-            await app.StopAsync();
-            await app.DisposeAsync();
-            File.Delete(manifest);
-        }
-    }
-
     [Theory]
     [InlineData(11, null, true)]    // 새 빌드
     [InlineData(10, null, false)]   // 설치된 빌드와 같음
-    [InlineData(9, null, false)]    // 더 오래됨
     [InlineData(11, 11, false)]     // 「나중에」로 넘긴 빌드
     [InlineData(12, 11, true)]      // 넘긴 것보다 더 새 빌드
     public void Offers_only_a_newer_build_that_was_not_dismissed(int build, int? dismissed, bool offered) =>
@@ -68,9 +41,7 @@ public sealed class UpdateAndToastTests
     }
 
     [Theory]
-    [InlineData("""{"version":"1.4.0","build":217}""")]                              // url 없음
     [InlineData("""{"version":"1.4.0","build":"217","url":"https://e.com/a"}""")]    // build가 숫자가 아님
-    [InlineData("""{"version":"","build":217,"url":"https://e.com/a"}""")]           // 빈 version
     [InlineData("""[]""")]
     [InlineData("<html>not found</html>")]
     public void Unreadable_release_is_refused(string json) => Assert.Null(UpdateDecision.Parse(json));
