@@ -50,7 +50,7 @@ public static class AppServices
         Sync = new SyncEngine(Api, Store, tokens);
         Inbox = new InboxRepository(Api, Store, Sync);
         Poller = new InboxPoller(Sync, Store);
-        // 백그라운드 동기화의 실패가 보이지 않게 되지 않도록 기록한다.
+        // 백그라운드 동기화의 실패가 묻히지 않도록 기록한다.
         Sync.Faulted += (_, f) => CrashLog.Write($"sync/{f.Operation}", f.Error);
         Inbox.Faulted += (_, f) => CrashLog.Write($"inbox/{f.Operation}", f.Error);
         Poller.Faulted += (_, f) => CrashLog.Write($"poller/{f.Operation}", f.Error);
