@@ -133,6 +133,15 @@ public sealed class DeveloperKeyStore
                 : DevErrorText.Message(ex.StatusCode, ex.Code);
             NoticeIsPlan = DevErrorText.IsPlan(ex.StatusCode, ex.Code);
         }
+        catch (OperationCanceledException)
+        {
+            if (generation == _generation)
+            {
+                State = DevKeyState.NotLoaded;
+                RaiseChanged();
+            }
+            throw;
+        }
         catch (Exception ex) when (ex is not OperationCanceledException)
         {
             if (generation != _generation) return;
