@@ -162,7 +162,7 @@ namespace TelsaLor.Core.Api
             if (res.StatusCode == HttpStatusCode.Unauthorized)
             {
                 res.Dispose();
-                await ReregisterOnceAsync(ct).ConfigureAwait(false);
+                await ReregisterOnceAsync(req.Headers.Authorization.Parameter, ct).ConfigureAwait(false);
                 var retry = factory();
                 retry.Headers.Authorization =
                     new AuthenticationHeaderValue("Bearer", _tokens.DeviceToken);
@@ -175,11 +175,12 @@ namespace TelsaLor.Core.Api
         private static Task ThrowIfErrorAsync(HttpResponseMessage res, CancellationToken ct)
             => ApiErrors.ThrowIfErrorAsync(res, Json, ct);
 
-        private async Task ReregisterOnceAsync(CancellationToken ct)
+        private async Task ReregisterOnceAsync(string? staleToken, CancellationToken ct)
         {
             await _reauthLock.WaitAsync(ct).ConfigureAwait(false);
             try
             {
+                if (_tokens.DeviceToken != staleToken) return;
                 _tokens.DeviceToken = null;
                 await RegisterDeviceAsync(ct).ConfigureAwait(false);
             }
