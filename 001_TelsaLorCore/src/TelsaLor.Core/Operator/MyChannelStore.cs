@@ -157,6 +157,7 @@ public sealed class MyChannelStore
             var outcomesTask = _api.OutcomesAsync(appId, ct);
             var dashboardErrorTask = DashboardPager.GoAsync(PagerDirection.First, appId, ct);
             await WaitAllQuietlyAsync(channelTask, subscribersTask, historyTask, requestsTask, usageTask, outcomesTask, dashboardErrorTask).ConfigureAwait(false);
+            if (!string.Equals(AppId, appId, StringComparison.Ordinal)) return; // 기다리는 사이 다른 채널로 넘어갔다
             Channel = await channelTask.ConfigureAwait(false);
             Subscribers = await subscribersTask.ConfigureAwait(false);
             var firstPage = await historyTask.ConfigureAwait(false);
@@ -171,11 +172,12 @@ public sealed class MyChannelStore
             foreach (var item in History)
             {
                 if (item.Kind != "ask" || _askDetails.ContainsKey(item.MessageId)) continue;
-                if (await MessageOrNullAsync(item.MessageId, ct).ConfigureAwait(false) is { } parent)
+                if (await MessageOrNullAsync(item.MessageId, ct).ConfigureAwait(false) is { } parent && string.Equals(AppId, appId, StringComparison.Ordinal))
                     _askDetails[item.MessageId] = parent;
             }
+            if (!string.Equals(AppId, appId, StringComparison.Ordinal)) return;
             ActiveAskId = MyChannelLogic.ActiveAsk(History, _askDetails, now);
-            if (ActiveAskId is { } askId && await StatsOrNullAsync(askId, ct).ConfigureAwait(false) is { } askStats)
+            if (ActiveAskId is { } askId && await StatsOrNullAsync(askId, ct).ConfigureAwait(false) is { } askStats && string.Equals(AppId, appId, StringComparison.Ordinal))
                 _askStats[askId] = askStats;
             StartAutoRefresh();
         }
