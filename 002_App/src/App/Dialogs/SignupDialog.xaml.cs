@@ -17,6 +17,7 @@ public sealed partial class SignupDialog : ContentDialog
     public string? SignupSource { get; set; }
 
     private bool _sent;
+    private string? _sentEmail;
     private bool _busy;
     private int _cooldown;
 
@@ -89,7 +90,7 @@ public sealed partial class SignupDialog : ContentDialog
         if (!SignupRules.CanSendCode(email, _cooldown, _busy)) return;
 
         // 처음 보낼 때는 가입 코드 발송, 다시 받을 때는 재발송.
-        bool wasSent = _sent;
+        bool wasSent = _sent && email == _sentEmail;
         SetBusy(true);
         try
         {
@@ -106,6 +107,7 @@ public sealed partial class SignupDialog : ContentDialog
             if (ok)
             {
                 _sent = true;
+                _sentEmail = email;
                 _cooldown = 60;
                 _tick.Start();
                 ErrorBar.IsOpen = false;
