@@ -52,6 +52,7 @@ public sealed partial class InvitationCard
             }
         using var stream = bitmap.PixelBuffer.AsStream();
         stream.Write(pixels, 0, pixels.Length);
+        bitmap.Invalidate();
         return bitmap;
     }
 }
