@@ -40,7 +40,7 @@ public sealed class WrapPanel : Panel
                 var size = Children[i].DesiredSize;
                 Children[i].Arrange(new Windows.Foundation.Rect(
                     x, y + (lineHeight - size.Height) / 2, size.Width, size.Height));
-                x += size.Width + HorizontalSpacing;
+                if (size.Width > 0) x += size.Width + HorizontalSpacing;
             }
             y += lineHeight + VerticalSpacing;
         }
