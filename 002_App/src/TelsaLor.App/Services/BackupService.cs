@@ -113,7 +113,14 @@ public static class BackupService
         {
             await AppServices.Api.SubscribeAsync(
                 row.SubscribeCode, row.ExternalId, confirmDuplicate: true);
-            await AppServices.Sync.SyncAsync();
+            try
+            {
+                await AppServices.Sync.SyncAsync();
+            }
+            catch (Exception syncEx)
+            {
+                CrashLog.Write("backup/SyncAfterConfirm", syncEx);
+            }
             return SubscriptionImportOutcome.Subscribed;
         }
         catch (Exception ex)
