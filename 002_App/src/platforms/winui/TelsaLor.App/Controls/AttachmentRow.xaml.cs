@@ -95,10 +95,11 @@ public sealed partial class AttachmentRow : UserControl
         var file = await picker.PickSingleFileAsync();
         if (file == null) { return; }
         _store.BeginPreparing();
-        IRandomAccessStreamWithContentType? ras = await file.OpenReadAsync();
+        IRandomAccessStreamWithContentType? ras = null;
         Prepared? prep;
-        try { prep = await ImagePreparer.PrepareAsync(ras, file.Name); }
-        finally { ras.Dispose(); }
+        try { ras = await file.OpenReadAsync(); prep = await ImagePreparer.PrepareAsync(ras, file.Name); }
+        catch (Exception ex) { CrashLog.Write("attachment/pick", ex); prep = null; }
+        finally { ras?.Dispose(); }
         if (prep == null) { _store.FailAttachment("이미지를 읽을 수 없습니다."); return; }
         await _store.AttachPreparedAsync(prep);
     }
