@@ -33,7 +33,8 @@ public static class ImagePreparer
 
     private static async Task<byte[]> EncodeAsync(BitmapDecoder decoder, uint tw, uint th, double quality)
     {
-        var transform = new BitmapTransform { ScaledWidth = tw, ScaledHeight = th, InterpolationMode = BitmapInterpolationMode.Fant };
+        var rotated = decoder.OrientedPixelWidth != decoder.PixelWidth;
+        var transform = new BitmapTransform { ScaledWidth = rotated ? th : tw, ScaledHeight = rotated ? tw : th, InterpolationMode = BitmapInterpolationMode.Fant };
         var pixels = await decoder.GetPixelDataAsync(
             BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied, transform,
             ExifOrientationMode.RespectExifOrientation, ColorManagementMode.ColorManageToSRgb);
