@@ -5,6 +5,8 @@ namespace TelsaLor.App.Services;
 /// 할 일 앱 경계 — 저장 뒤 리마인더를 OS에 재예약. 예약 작업은 백그라운드로 올려 UI를 막지 않는다.
 public static class TodoService
 {
+    private static readonly object Gate = new();
+    private static Task _pending = Task.CompletedTask;
     public static IReadOnlyList<LocalTodo> All() => AppServices.Store.Todos();
 
     public static void Save(LocalTodo todo)
@@ -30,6 +32,7 @@ public static class TodoService
     public static void Reschedule()
     {
         var snapshot = All();
-        _ = Task.Run(() => TodoReminders.Reschedule(snapshot, DateTimeOffset.UtcNow));
+        lock (Gate)
+            _pending = _pending.ContinueWith(_ => TodoReminders.Reschedule(snapshot, DateTimeOffset.UtcNow), TaskScheduler.Default);
     }
 }
