@@ -5,6 +5,8 @@ namespace TelsaLor.App.Services;
 /// D-day 앱 경계 — 저장 뒤 리마인더를 OS에 재예약. 예약 작업은 백그라운드로 올려 UI를 막지 않는다.
 public static class DDayService
 {
+    private static readonly object Gate = new();
+    private static Task _pending = Task.CompletedTask;
     public static IReadOnlyList<LocalDDay> All() => AppServices.Store.DDays();
 
     public static void Save(LocalDDay dday)
@@ -23,6 +25,7 @@ public static class DDayService
     public static void Reschedule()
     {
         var snapshot = All();
-        _ = Task.Run(() => DDayReminders.Reschedule(snapshot, DateTimeOffset.UtcNow));
+        lock (Gate)
+            _pending = _pending.ContinueWith(_ => DDayReminders.Reschedule(snapshot, DateTimeOffset.UtcNow), TaskScheduler.Default);
     }
 }
