@@ -34,10 +34,11 @@ public static class AvatarComposer
             var scale = (double)AvatarPresets.TargetPx / Math.Min(ow, oh);
             var sw = (uint)Math.Max(AvatarPresets.TargetPx, Math.Round(ow * scale));
             var sh = (uint)Math.Max(AvatarPresets.TargetPx, Math.Round(oh * scale));
+            var rotated = decoder.OrientedPixelWidth != decoder.PixelWidth;
             var transform = new BitmapTransform
             {
-                ScaledWidth = sw,
-                ScaledHeight = sh,
+                ScaledWidth = rotated ? sh : sw,
+                ScaledHeight = rotated ? sw : sh,
                 InterpolationMode = BitmapInterpolationMode.Fant,
                 Bounds = new BitmapBounds
                 {
