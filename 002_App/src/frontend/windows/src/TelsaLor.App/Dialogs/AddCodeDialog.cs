@@ -40,7 +40,14 @@ public sealed partial class AddCodeDialog : ContentDialog
                 _confirmDuplicate, _confirmRebind);
 
             // 구독이 됐으니 목록을 새로 받아 온다.
-            await AppServices.Sync.SyncAsync();
+            try
+            {
+                await AppServices.Sync.SyncAsync();
+            }
+            catch (Exception syncEx)
+            {
+                CrashLog.Write("AddCodeDialog.Sync", syncEx);
+            }
 
             args.Cancel = false;
             Hide();
