@@ -106,7 +106,10 @@ public class DeveloperTabTests
         await dev.EnsureKeyAsync();
         Assert.Equal((DevKeyState.NotLoaded, null), (dev.State, dev.Key));
 
+        // 취소된 요청은 불러오는 중에 머물지 않는다 — 다음 요청이 키를 받는다.
         dev.IsViewing = () => true;
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => dev.EnsureKeyAsync(new CancellationToken(true)));
+        Assert.Equal(DevKeyState.NotLoaded, dev.State);
         await dev.EnsureKeyAsync();
         var key = Assert.IsType<string>(dev.Key);
         Assert.Equal(DevKeyState.Loaded, dev.State);
