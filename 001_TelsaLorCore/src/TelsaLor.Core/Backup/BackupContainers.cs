@@ -63,7 +63,7 @@ public sealed record BackupDDay
         SourceAppId = d.SourceAppId,
         SourceAppName = d.SourceAppName,
         SourceAppIcon = d.SourceAppIcon,
-        // Instant 계약(#37 P3) — writer는 ms 정밀 RFC 3339Z로 쓰고 parser는 둘 다 받는다.
+        // Instant 계약 — writer는 ms 정밀 RFC 3339Z로 쓰고 parser는 둘 다 받는다.
         CreatedAt = BackupFormat.Instant(d.CreatedAt),
         UpdatedAt = d.UpdatedAt is { } u ? BackupFormat.Instant(u) : null,
     };
@@ -152,7 +152,7 @@ public sealed record BackupTodo
         SourceAppId = t.SourceAppId,
         SourceAppName = t.SourceAppName,
         SourceAppIcon = t.SourceAppIcon,
-        // Instant 계약(#37 P3) — writer는 ms 정밀 RFC 3339Z로 쓰고 parser는 둘 다 받는다.
+        // Instant 계약 — writer는 ms 정밀 RFC 3339Z로 쓰고 parser는 둘 다 받는다.
         CreatedAt = BackupFormat.Instant(t.CreatedAt),
         UpdatedAt = t.UpdatedAt is { } u ? BackupFormat.Instant(u) : null,
     };

@@ -82,8 +82,7 @@ public static class BackupSubscriptionImport
     /// <summary>
     /// Partition a decoded file's subscription rows before anything is sent.
     /// Same-channel duplicates inside the file subscribe exactly once: a second
-    /// <c>subscribe</c> for an existing mapping forks the server cursor
-    /// (PR #16 / pre-existing 결함 3).
+    /// <c>subscribe</c> for an existing mapping forks the server cursor.
     /// </summary>
     public static Plan Build(
         IReadOnlyList<BackupSubscription> incoming,

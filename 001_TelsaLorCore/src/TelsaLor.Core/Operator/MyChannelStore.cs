@@ -230,7 +230,7 @@ public sealed class MyChannelStore
         RaiseChanged();
     }
 
-    // ----- 멤버 관리 (11.5–11.6) -----
+    // ----- 멤버 관리 -----
 
     /// <summary>일괄 선택 모드 — 끄면 선택을 비운다.</summary>
     public bool Selecting
@@ -341,7 +341,7 @@ public sealed class MyChannelStore
             ShowToast(error);
     }
 
-    // ----- 채널 설정 (13.9) -----
+    // ----- 채널 설정 -----
     public async Task<bool> PatchChannelAsync(IReadOnlyDictionary<string, string?> fields, CancellationToken ct = default)
     {
         if (string.IsNullOrEmpty(Session) || AppId is not { } appId) return false;
@@ -357,7 +357,7 @@ public sealed class MyChannelStore
         catch (Exception ex) { ErrorMessage = Friendly(ex); RaiseChanged(); return false; }
     }
 
-    // ----- Compose (11.8–11.11) -----
+    // ----- Compose -----
 
     /// <summary>보내기 영역의 시작 대상 — null이면 전체, 아니면 선택 확인으로 넘어온 대상이다.</summary>
     public IReadOnlyList<ConsoleSubscriber>? ComposerPrefill { get; private set; }
@@ -917,7 +917,7 @@ public sealed class MyChannelStore
         catch (Exception) { return null; }
     }
 
-    // ----- 스레드 창 (12.3) -----
+    // ----- 스레드 창 -----
     public bool ThreadLoading { get; private set; }
     public bool ThreadLoadFailed { get; private set; }
 
@@ -1019,9 +1019,9 @@ public sealed class MyChannelStore
         catch (Exception ex) { return SendError(ex); }
     }
 
-    // ---- 스레드 창의 이전/다음 -- 기준은 지금 온 목록의 순서다(12.3)
+    // ---- 스레드 창의 이전/다음 -- 기준은 지금 온 목록의 순서다
 
-    /// <summary>서버 정렬 그대로의 순서 -- 여기서 다시 정렬하지 않는다(12.3).</summary>
+    /// <summary>서버 정렬 그대로의 순서 -- 여기서 다시 정렬하지 않는다.</summary>
     public IReadOnlyList<string> MineSubscriptionIds =>
         ThreadSummaries.Where(t => t.State == "mine").Select(t => t.SubscriptionId).ToList();
 
@@ -1040,7 +1040,7 @@ public sealed class MyChannelStore
         return -1;
     }
 
-    // ----- 미응답에게 다시 알리기 (12.5–12.6) -----
+    // ----- 미응답에게 다시 알리기 -----
 
     public string? RemindMessageId { get; private set; }
     public ConsoleMessageDetail? RemindDetail { get; private set; }
@@ -1084,11 +1084,11 @@ public sealed class MyChannelStore
     public async Task<string?> SendRemindAsync(string title, string body, CancellationToken ct = default)
     {
         if (string.IsNullOrEmpty(Session) || AppId is not { } appId) return "로그인이 필요합니다.";
-        // 본문만 검사(12.6) -- 제목 입력칸이 따로 있다.
+        // 본문만 검사 -- 제목 입력칸이 따로 있다.
         var problem = ComposerValidation.Validate("notify", body, null, null, followUp: false, _clock());
         if (problem is not null) return problem;
 
-        // 보내기 전에 받아 둔 대상을 그대로 쓴다(12.6) -- 실패해도 창을 닫지 않는다.
+        // 보내기 전에 받아 둔 대상을 그대로 쓴다 -- 실패해도 창을 닫지 않는다.
         var targets = RemindTargets;              // 보내기 전에 붙잡는다
         var count = targets.Count;
         try
