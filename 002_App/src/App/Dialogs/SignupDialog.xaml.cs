@@ -108,7 +108,7 @@ public sealed partial class SignupDialog : ContentDialog
             {
                 _sent = true;
                 _sentEmail = email;
-                _cooldown = 60;
+                _cooldown = SignupRules.ResendCooldownSeconds;
                 _tick.Start();
                 ErrorBar.IsOpen = false;
                 NoticeText.Text = wasSent
