@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace TelsaLor.Core.Operator;
 
-/// <summary>Accent background options (B-1, locked): eight presets covering transparent,
+/// <summary>Accent background options: eight presets covering transparent,
 /// a neutral white and six soft two-stop backgrounds. The default is the warm peach (index
 /// 2, the Console bubble family).</summary>
 public sealed record AvatarBackground(string Key, string From, string To, bool Transparent = false);
@@ -18,7 +18,7 @@ public static class AvatarPresets
     public const int TargetPx = 128;
     /// <summary>The ADR-0020 size cap on the data URL.</summary>
     public const int MaxDataUrlLength = 65536;
-    /// <summary>Icon inset in pixels on the TargetPx canvas (W-6, locked); none when filling.</summary>
+    /// <summary>Icon inset in pixels on the TargetPx canvas; none when filling.</summary>
     public static double Inset(bool fill) => fill ? 0.0 : 14.08;
 
     /// <summary>Eight background presets in the locked display order: transparent, white,

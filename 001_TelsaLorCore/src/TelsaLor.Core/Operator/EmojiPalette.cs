@@ -6,7 +6,7 @@ using System.Text.Json.Serialization;
 namespace TelsaLor.Core.Operator;
 
 /// <summary>The composer's emoji catalogue, embedded from
-/// <c>emoji-palette.json</c> (F-1 locked): hand-picked chat emojis, 국기는
+/// <c>emoji-palette.json</c>: hand-picked chat emojis, 국기는
 /// 복불복 40선.</summary>
 public sealed record EmojiPalette(
     [property: JsonPropertyName("version")] int Version,

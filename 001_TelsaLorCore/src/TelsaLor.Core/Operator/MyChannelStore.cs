@@ -761,7 +761,7 @@ public sealed class MyChannelStore
         if (changed) RaiseChanged();
     }
 
-    // ----- 응답 화면 (12) -----
+    // ----- 응답 화면 -----
     public ConsoleMessageDetail? ResponseDetail { get; private set; }
     public ResponseStats? ResponseStats { get; private set; }
     public string? RecipientFilter { get; private set; }

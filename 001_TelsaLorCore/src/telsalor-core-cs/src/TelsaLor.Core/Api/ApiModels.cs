@@ -2,7 +2,7 @@ using System.Text.Json.Serialization;
 
 namespace TelsaLor.Core.Api;
 
-/// <summary>Response GET /responses; F-075 per-action stats.</summary>
+/// <summary>Response GET /responses; per-action stats.</summary>
 public sealed record ResponseStats(
     [property: JsonPropertyName("deliveries")] DeliveryCounts Deliveries,
     IReadOnlyList<ResponseChoice> Choices,
@@ -20,18 +20,18 @@ public sealed record ResponseStats(
     public override int GetHashCode() => HashCode.Combine(Deliveries, FreeTextCount, Choices.Count);
 }
 
-/// <summary>F-095 POST/GET /release response (v3.1).</summary>
+/// <summary>POST/GET /release response.</summary>
 public sealed record ReleaseRequest(
     [property: JsonPropertyName("id")] string Id,
     [property: JsonPropertyName("external_id")] string ExternalId,
     [property: JsonPropertyName("platform")] string Platform,
     [property: JsonPropertyName("created_at")] DateTimeOffset CreatedAt);
 
-/// <summary>GET /release/list — F-095-cd.</summary>
+/// <summary>GET /release/list.</summary>
 public sealed record ReleaseRequestList(
     [property: JsonPropertyName("requests")] IReadOnlyList<ReleaseRequest> Requests);
 
-/// <summary>v3.2 API-D2 item: F-MON-action-course day aggregate.</summary>
+/// <summary>Usage day aggregate.</summary>
 public sealed record UsageDay(
     [property: JsonPropertyName("day")] string Day,
     [property: JsonPropertyName("messages_count")] long MessagesCount,
@@ -40,7 +40,7 @@ public sealed record UsageDay(
 public sealed record UsageDays(
     [property: JsonPropertyName("days")] IReadOnlyList<UsageDay> Days);
 
-/// <summary>v3.2 API-D3 item: F-MON-action-outcome day aggregate.</summary>
+/// <summary>Outcome day aggregate.</summary>
 public sealed record OutcomeDay(
     [property: JsonPropertyName("day")] string Day,
     [property: JsonPropertyName("sent")] int Sent,
