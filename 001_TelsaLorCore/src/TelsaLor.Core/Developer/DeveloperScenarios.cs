@@ -226,7 +226,7 @@ public static class DeveloperScenarios
     private static DevScenario Monitoring(string b)
     {
         // ① 셸 헬스체크 — cron이 1분마다 부르고, 같은 장애는 처음 한 번만 알린다
-        var disk = Fill(
+        var healthcheck = Fill(
             "# /etc/cron.d/check-api — 1분마다:  * * * * * root /opt/check-api.sh\n"
           + ". /etc/telsalor.env   # export TELSALOR_API_KEY=…  (cron은 환경변수를 물려받지 않으므로 root만 읽는 파일에서, chmod 600)\n"
           + "URL=https://api.myshop.example/health\n"
@@ -358,7 +358,7 @@ public static class DeveloperScenarios
             },
             new DevToolTab[]
             {
-                new("healthcheck", "헬스체크 스크립트", disk, "cron이 1분마다 부르고, 같은 장애는 처음 한 번만 알립니다. 장애는 높은 우선순위로, 복구는 보통으로 보냅니다."),
+                new("healthcheck", "헬스체크 스크립트", healthcheck, "cron이 1분마다 부르고, 같은 장애는 처음 한 번만 알립니다. 장애는 높은 우선순위로, 복구는 보통으로 보냅니다."),
                 new("uptimekuma", "Uptime Kuma", kuma, "버전마다 칸 이름이 다를 수 있습니다. 키는 Uptime Kuma 설정 칸에 넣습니다."),
                 new("alertmanager", "Prometheus Alertmanager", prom, "버전마다 칸 이름이 다를 수 있습니다. Alertmanager 웹훅은 본문 형식을 바꿀 수 없어 작은 중계를 둡니다."),
                 new("zabbix", "Zabbix", zabbix, "버전마다 칸 이름이 다를 수 있습니다."),

@@ -39,13 +39,13 @@ public static class TodaySticky
     public static TodayStickyDue DueLabel(LocalTodo t, DateTimeOffset now)
     {
         if (t.DueAt is not { } d) return new("", false);
-        var due = CultureInfo.GetCultureInfo("ko-KR");
+        var ko = CultureInfo.GetCultureInfo("ko-KR");
         var local = d.ToLocalTime();
         var today = now.ToLocalTime();
         var days = (int)(today.Date - local.Date).TotalDays;
         var overdue = TodoCalc.IsOverdue(t, now);
-        var text = days <= 1 ? (days == 1 ? "어제까지" : (t.HasTime ? local.ToString("tt h:mm", due) : "오늘"))
-                             : local.ToString("M월 d일", due) + "까지";
+        var text = days <= 1 ? (days == 1 ? "어제까지" : (t.HasTime ? local.ToString("tt h:mm", ko) : "오늘"))
+                             : local.ToString("M월 d일", ko) + "까지";
         return new(text, overdue);
     }
     /// <summary>화면 안으로 클램프. 반환: (left, top).</summary>

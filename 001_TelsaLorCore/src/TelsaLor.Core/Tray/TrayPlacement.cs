@@ -42,10 +42,10 @@ public static class TrayFlyoutPlacement
 
         // With the cursor in the upper half of the work area the flyout hangs from
         // its top edge; otherwise it sits on its bottom edge.
-        var integrity = cursor.Y < workArea.Y + workArea.Height / 2
+        var preferredY = cursor.Y < workArea.Y + workArea.Height / 2
             ? workArea.Y + margin
             : workArea.Bottom - window.Height - margin;
-        var y = Fit(integrity, workArea.Y, workArea.Bottom, window.Height, margin);
+        var y = Fit(preferredY, workArea.Y, workArea.Bottom, window.Height, margin);
 
         return new TrayPoint(x, y);
     }

@@ -95,15 +95,15 @@ public static class BackupApply
     static (List<T> items, int skipped, HashSet<string> unreadable) Convert<TDto, T>(IReadOnlyList<TDto> incoming, Func<TDto, T?> convert, Func<TDto, string> dtoId, int droppedAtDecode, IReadOnlyList<string>? droppedIdsAtDecode) where T : class
     {
         var skipped = droppedAtDecode;
-        var converted = new HashSet<string>((droppedIdsAtDecode ?? Array.Empty<string>()).Select(Normalize), StringComparer.Ordinal);
+        var unreadable = new HashSet<string>((droppedIdsAtDecode ?? Array.Empty<string>()).Select(Normalize), StringComparer.Ordinal);
         var items = new List<T>(incoming.Count);
         foreach (var dto in incoming)
         {
             var item = convert(dto);
-            if (item is null) { skipped += 1; converted.Add(Normalize(dtoId(dto))); }
+            if (item is null) { skipped += 1; unreadable.Add(Normalize(dtoId(dto))); }
             else items.Add(item);
         }
-        return (items, skipped, converted);
+        return (items, skipped, unreadable);
     }
 
     static string Normalize(string id) => id.ToLowerInvariant();

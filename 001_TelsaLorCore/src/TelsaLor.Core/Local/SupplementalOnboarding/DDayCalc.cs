@@ -96,12 +96,12 @@ public static class DDayCalc
             ? d.LunarYear
                 ?? Day(d.Date).Year // 음력 원본이 없는 스냅샷은 양력으로 근사한다
             : Day(d.Date).Year;
-        var now = d.IsLunar
+        var occurrenceYear = d.IsLunar
             ? KoreanLunarTable.SolarToLunar(Day(occurrence).Year, Day(occurrence).Month, Day(occurrence).Day) is var (ly, _, _, _)
                 ? ly
                 : Day(occurrence).Year
             : Day(occurrence).Year;
-        var ordinal = now - start + 1;
+        var ordinal = occurrenceYear - start + 1;
         return ordinal >= 1 ? ordinal : null;
     }
 

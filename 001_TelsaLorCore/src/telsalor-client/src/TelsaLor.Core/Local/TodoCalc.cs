@@ -12,7 +12,7 @@ public static class TodoCalc
     public static Groups Partition(IReadOnlyList<LocalTodo> items, DateTimeOffset now)
     {
         var tomorrowStart = StartOfDay(now).AddDays(1);
-        var overdueList = new List<LocalTodo>();
+        var todayList = new List<LocalTodo>();
         var dueList = new List<LocalTodo>();
         var noneList = new List<LocalTodo>();
         var doneList = new List<LocalTodo>();
@@ -33,7 +33,7 @@ public static class TodoCalc
 
             if (due < tomorrowStart)
             {
-                overdueList.Add(t);
+                todayList.Add(t);
             }
             else
             {
@@ -41,7 +41,7 @@ public static class TodoCalc
             }
         }
 
-        var today = overdueList
+        var today = todayList
             .OrderBy(t => t.DueAt ?? DateTimeOffset.MinValue)
             .ToList();
 

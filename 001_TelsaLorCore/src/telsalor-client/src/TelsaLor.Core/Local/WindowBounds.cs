@@ -74,9 +74,9 @@ public static class WindowPlacement
 
     public static bool Overlaps(WindowBounds b, WindowBounds workArea)
     {
-        var overlap = Math.Min(b.Right, workArea.Right) - Math.Max(b.X, workArea.X);
+        var horizontal = Math.Min(b.Right, workArea.Right) - Math.Max(b.X, workArea.X);
         var vertical = Math.Min(b.Bottom, workArea.Bottom) - Math.Max(b.Y, workArea.Y);
-        return overlap >= MinVisible && vertical >= MinVisible;
+        return horizontal >= MinVisible && vertical >= MinVisible;
     }
 
     private static WindowBounds Centered(WindowBounds size, WindowBounds workArea)
