@@ -72,7 +72,7 @@ public sealed record BackupDDay
     public LocalDDay? ToDDay()
     {
         if (!Guid.TryParse(Id, out _)) return null;
-        if (Title.Length > 200) return null;
+        if (Title.Length > BackupLimits.MaxTitle) return null;
         if (BackupFormat.Day(Date) is not { } date) return null;
         var createdAt = BackupFormat.Instant(CreatedAt);
         if (createdAt is null) return null;
@@ -161,8 +161,8 @@ public sealed record BackupTodo
     public LocalTodo? ToTodo()
     {
         if (!Guid.TryParse(Id, out _)) return null;
-        if (Title.Length > 200) return null;
-        if ((Notes?.Length ?? 0) > 10_000) return null;
+        if (Title.Length > BackupLimits.MaxTitle) return null;
+        if ((Notes?.Length ?? 0) > BackupLimits.MaxNotes) return null;
         // 생성 시각만 필수.
         var createdAt = BackupFormat.Instant(CreatedAt);
         if (createdAt is null) return null;

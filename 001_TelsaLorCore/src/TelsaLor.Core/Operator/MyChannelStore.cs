@@ -53,7 +53,7 @@ public sealed class MyChannelStore
         _api = api;
         _account = account;
         _lastSeen = lastSeen;
-        _interval = refreshInterval ?? TimeSpan.FromSeconds(15);
+        _interval = refreshInterval ?? TimeSpan.FromSeconds(AutoRefresh.IntervalSeconds);
         _clock = clock ?? (() => DateTimeOffset.Now);
         DashboardPager = new HistoryPager(api, 5);
         HistoryPager = new HistoryPager(api, 20);
@@ -347,8 +347,7 @@ public sealed class MyChannelStore
         if (string.IsNullOrEmpty(Session) || AppId is not { } appId) return false;
         try
         {
-            var updated = await _api.PatchApplicationAsync(appId, fields, ct).ConfigureAwait(false);
-            Channel = updated;
+            Channel = await _api.PatchApplicationAsync(appId, fields, ct).ConfigureAwait(false);
             await _account.RefreshChannelsAsync(ct).ConfigureAwait(false);
             ChannelUpdated?.Invoke(this, EventArgs.Empty);
             RaiseChanged();

@@ -14,7 +14,7 @@ public static class BackupCodec
     public const string Platform = "windows";
 
     // 백업 파일 1개의 상한.
-    private const long MaxBackupBytes = 8L * 1024 * 1024;
+    private const long MaxBackupBytes = BackupLimits.MaxBytes;
 
     /// <summary>파일 한 건의 크기 한도. 초과하면 파일을 보기 전에 거절한다.</summary>
     public static void CheckSize(long bytes)

@@ -111,8 +111,7 @@ public sealed class AccountStore
         try
         {
             var app = await _api.CreateApplicationAsync(name, description, ct).ConfigureAwait(false);
-            var channels = await ChannelsOrNullAsync(ct).ConfigureAwait(false);
-            Channels = channels ?? Channels;
+            Channels = await ChannelsOrNullAsync(ct).ConfigureAwait(false) ?? Channels;
             return app.Id;
         }
         catch (ApiException ex)
@@ -131,8 +130,7 @@ public sealed class AccountStore
     public async Task RefreshChannelsAsync(CancellationToken ct = default)
     {
         if (string.IsNullOrEmpty(_store.Session)) return;
-        var channels = await ChannelsOrNullAsync(ct).ConfigureAwait(false);
-        Channels = channels ?? Channels;
+        Channels = await ChannelsOrNullAsync(ct).ConfigureAwait(false) ?? Channels;
         RaiseChanged();
     }
 
