@@ -279,10 +279,10 @@ public sealed partial class ComposerDialog
     {
         ErrorBar.IsOpen = false;
         var now = DateTimeOffset.Now;
-        var draft = ComposerValidation.Validate(
+        var error = ComposerValidation.Validate(
             Kind, BodyBox.Text, AskChoices, ExpiresAt, !WantsChoicesSwitch.IsOn, now)
             ?? ComposerValidation.ValidateSchedule(ScheduledAt, Kind, ExpiresAt, now);
-        if (draft is not null) { ShowError(draft); return; }
+        if (error is not null) { ShowError(error); return; }
 
         if (!_skipUnattachedCheck &&
             ComposerValidation.HasUnattachedLink(Attachment.LinkText, _store.Attachment.IsEmpty))

@@ -55,8 +55,8 @@ public sealed class WrapPanel : Panel
 
         for (int i = 0; i < Children.Count; i++)
         {
-            var child = Children[i].DesiredSize;
-            if (count > 0 && child.Width > 0 && lineWidth + child.Width > width)
+            var size = Children[i].DesiredSize;
+            if (count > 0 && size.Width > 0 && lineWidth + size.Width > width)
             {
                 lines.Add((start, count, lineWidth - HorizontalSpacing, lineHeight));
                 start = i;
@@ -65,8 +65,8 @@ public sealed class WrapPanel : Panel
                 lineHeight = 0;
             }
             count++;
-            if (child.Width > 0) lineWidth += child.Width + HorizontalSpacing;
-            lineHeight = Math.Max(lineHeight, child.Height);
+            if (size.Width > 0) lineWidth += size.Width + HorizontalSpacing;
+            lineHeight = Math.Max(lineHeight, size.Height);
         }
         if (count > 0) lines.Add((start, count, Math.Max(0, lineWidth - HorizontalSpacing), lineHeight));
         return lines;

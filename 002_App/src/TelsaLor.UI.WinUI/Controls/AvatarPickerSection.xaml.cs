@@ -11,7 +11,7 @@ using TelsaLor.Core.Operator;
 using Windows.Foundation;
 using WinRT.Interop;
 using static TelsaLor.Core.Operator.AvatarPresets;
-using ColorSwatch = Windows.UI.Color;
+using Color = Windows.UI.Color;
 
 namespace TelsaLor.App.Controls;
 
@@ -251,7 +251,7 @@ public sealed partial class AvatarPickerSection : UserControl
         },
     };
 
-    private static ColorSwatch Hex(string hex) => ColorSwatch.FromArgb(255,
+    private static Color Hex(string hex) => Color.FromArgb(255,
         Convert.ToByte(hex.Substring(1, 2), 16),
         Convert.ToByte(hex.Substring(3, 2), 16),
         Convert.ToByte(hex.Substring(5, 2), 16));

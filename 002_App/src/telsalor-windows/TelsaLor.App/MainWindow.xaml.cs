@@ -103,7 +103,7 @@ public sealed partial class MainWindow : Window
         // 운영자 미확인 응답 — 구독 채널의 배지와 별개로 로그인 계정 채널에만 붙는다.
         AppServices.OperatorPoller.Counts += (_, r) => DispatcherQueue.TryEnqueue(() =>
         {
-            AppServices.ApplyOperatorCounts(r.Item1, r.Item2);
+            AppServices.ApplyOperatorCounts(r.Channels, r.Total);
             ViewModel.RefreshBadges();
             App.RefreshUnread();
             AppServices.MyChannel.NotifyOperatorCountsChanged();

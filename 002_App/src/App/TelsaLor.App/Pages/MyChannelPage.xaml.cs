@@ -75,11 +75,11 @@ public sealed partial class MyChannelPage : Page
         {
             await Store.LoadAsync(appId);
             if (AppServices.PendingOperatorResponse is { } pending
-                && pending.Item1 == appId
+                && pending.AppId == appId
                 && Store.Channel is not null)
             {
                 AppServices.PendingOperatorResponse = null;
-                Store.OpenResponse(pending.Item2);
+                Store.OpenResponse(pending.MessageId);
             }
         }
         catch (Exception e)

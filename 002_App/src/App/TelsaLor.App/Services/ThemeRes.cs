@@ -38,8 +38,8 @@ public static class ThemeRes
         foreach (var themed in (dark ? DarkKeys : LightKeys))
         {
             if (dict.ThemeDictionaries.TryGetValue(themed, out var inner)
-                && inner is ResourceDictionary id
-                && (id.TryGetValue(key, out var value) || TryMerged(id, key, out value)))
+                && inner is ResourceDictionary theme
+                && (theme.TryGetValue(key, out var value) || TryMerged(theme, key, out value)))
                 return value;
         }
         for (int i = dict.MergedDictionaries.Count - 1; i >= 0; i--)

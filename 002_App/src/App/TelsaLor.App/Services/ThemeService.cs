@@ -31,8 +31,8 @@ public static class ThemeService
     public static void Refresh(Window window)
     {
         if (window.Content is not FrameworkElement root) return;
-        var takeOver = root.ActualTheme == ElementTheme.Dark ? ElementTheme.Light : ElementTheme.Dark;
-        root.RequestedTheme = takeOver;
+        var opposite = root.ActualTheme == ElementTheme.Dark ? ElementTheme.Light : ElementTheme.Dark;
+        root.RequestedTheme = opposite;
         root.RequestedTheme = Requested;
     }
 

@@ -149,10 +149,10 @@ namespace TelsaLor.App.Controls
 
         _nameBox = new Microsoft.UI.Xaml.Controls.TextBox { Header = "이름", PlaceholderText = "예: 김민준 어머니", MaxLength = 80 };
         Microsoft.UI.Xaml.Automation.AutomationProperties.SetAutomationId(_nameBox, "MemberNameBox");
-        _nameBox.TextChanged += (_, _2) => UpdateSaveEnabled();
+        _nameBox.TextChanged += (_, _) => UpdateSaveEnabled();
         _noteBox = new Microsoft.UI.Xaml.Controls.TextBox { Header = "메모", PlaceholderText = "예: 회비 담당", MaxLength = 200 };
         Microsoft.UI.Xaml.Automation.AutomationProperties.SetAutomationId(_noteBox, "MemberNoteBox");
-        _noteBox.TextChanged += (_, _2) => UpdateSaveEnabled();
+        _noteBox.TextChanged += (_, _) => UpdateSaveEnabled();
 
         var sendButton = new Microsoft.UI.Xaml.Controls.Button
         {

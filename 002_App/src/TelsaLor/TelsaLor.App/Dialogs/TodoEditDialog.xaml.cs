@@ -22,8 +22,8 @@ public sealed partial class TodoEditDialog : ContentDialog
         Title = todo == null ? "새 할 일" : isDraft ? "할 일로 저장" : "할 일 편집";
 
         var now = DateTimeOffset.Now;
-        var tomorrow = new DateTimeOffset(now.Year, now.Month, now.Day, 9, 0, 0, now.Offset);
-        if (tomorrow <= now) tomorrow = tomorrow.AddDays(1);
+        var defaultAt = new DateTimeOffset(now.Year, now.Month, now.Day, 9, 0, 0, now.Offset);
+        if (defaultAt <= now) defaultAt = defaultAt.AddDays(1);
 
         TitleBox.Text = todo?.Title ?? "";
         NotesBox.Text = todo?.Notes ?? "";
@@ -31,14 +31,14 @@ public sealed partial class TodoEditDialog : ContentDialog
 
         var due = todo?.DueAt?.ToLocalTime();
         DueSwitch.IsOn = due != null;
-        DueDate.Date = due ?? tomorrow;
+        DueDate.Date = due ?? defaultAt;
         DueTimeSwitch.IsOn = todo?.HasTime ?? false;
-        DueTime.Time = (due ?? tomorrow).TimeOfDay;
+        DueTime.Time = (due ?? defaultAt).TimeOfDay;
 
         var remind = todo?.ReminderAt?.ToLocalTime();
         ReminderSwitch.IsOn = remind != null;
-        ReminderDate.Date = remind ?? tomorrow;
-        ReminderTime.Time = (remind ?? tomorrow).TimeOfDay;
+        ReminderDate.Date = remind ?? defaultAt;
+        ReminderTime.Time = (remind ?? defaultAt).TimeOfDay;
 
         SyncPanels();
         IsPrimaryButtonEnabled = TitleBox.Text.Trim().Length > 0;

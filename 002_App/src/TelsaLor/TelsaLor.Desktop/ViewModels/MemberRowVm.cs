@@ -28,14 +28,14 @@ public sealed class MemberRowVm
     /// 表示層が持つ（中身は形式・リリース操作の担当）。</summary>
     public static MemberRowVm From(ConsoleSubscriber sub, MyChannelStore store)
     {
-        var local = MyChannelLogic.DisplayName(sub);
+        var displayName = MyChannelLogic.DisplayName(sub);
         return new MemberRowVm
         {
             Sub = sub,
-            Name = local,
+            Name = displayName,
             IsAnonymous = MemberRowText.IsAnonymous(sub),
             Subtitle = MemberRowText.Subtitle(sub),
-            Initial = Avatar.InitialOf(local),
+            Initial = Avatar.InitialOf(displayName),
             AvatarColor = Avatar.ColorFor(sub.SubscriptionId),
             PushEnabled = sub.PushEnabled,
             HasRelease = store.ReleaseRequestFor(sub) is not null,

@@ -350,25 +350,25 @@ public sealed partial class ChannelResponseView : UserControl
 
         if (thread != null && r.SubscriptionId is { } sid)
         {
-            var l = thread.State == "mine";
+            var mine = thread.State == "mine";
             var badge = new Border
             {
                 CornerRadius = new CornerRadius(9),
                 Padding = new Thickness(7, 1, 7, 1),
                 VerticalAlignment = VerticalAlignment.Center,
-                Background = l ? (Brush)ThemeRes.Current["AccentFillColorDefaultBrush"] : (Brush)ThemeRes.Current["SubtleFillColorSecondaryBrush"],
+                Background = mine ? (Brush)ThemeRes.Current["AccentFillColorDefaultBrush"] : (Brush)ThemeRes.Current["SubtleFillColorSecondaryBrush"],
                 Child = new TextBlock
                 {
                     Text = ResponseText.TurnBadge(thread.State),
                     FontSize = 10,
                     FontWeight = FontWeights.Bold,
-                    Foreground = (Brush)ThemeRes.Current[l ? "TextOnAccentFillColorPrimaryBrush" : "TextFillColorSecondaryBrush"],
+                    Foreground = (Brush)ThemeRes.Current[mine ? "TextOnAccentFillColorPrimaryBrush" : "TextFillColorSecondaryBrush"],
                 },
             };
             Grid.SetColumn(badge, 3);
             row.Children.Add(badge);
 
-            var tip = l ? "대화" : "대화 보기";
+            var tip = mine ? "대화" : "대화 보기";
             var chat = new Button
             {
                 Content = IconLabel.Create(
@@ -379,7 +379,7 @@ public sealed partial class ChannelResponseView : UserControl
                 VerticalAlignment = VerticalAlignment.Center,
             };
             AutomationProperties.SetName(chat, tip);
-            if (l) chat.Style = (Style)ThemeRes.Current["AccentButtonStyle"];
+            if (mine) chat.Style = (Style)ThemeRes.Current["AccentButtonStyle"];
             AutomationProperties.SetAutomationId(chat, "ChatButton-" + sid);
             chat.Click += OnChatClick;
             Grid.SetColumn(chat, 4);

@@ -116,13 +116,13 @@ public sealed partial class ChannelThreadView : UserControl
         Turns.Children.Clear();
 
         var turns = _store!.ThreadTurns;
-        var days = ResponseText.DaySeparatorFlags(turns.Select(static t => t.CreatedAt).ToList());
+        var daySeparators = ResponseText.DaySeparatorFlags(turns.Select(static t => t.CreatedAt).ToList());
 
         for (int i = 0; i < turns.Count; i++)
         {
             var turn = turns[i];
 
-            if (i < days.Count && days[i])
+            if (i < daySeparators.Count && daySeparators[i])
             {
                 Turns.Children.Add(new TextBlock
                 {

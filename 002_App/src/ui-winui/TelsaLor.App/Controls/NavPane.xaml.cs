@@ -141,9 +141,9 @@ public sealed partial class NavPane : UserControl
 
     private async void OnCreateChannelClick(object sender, RoutedEventArgs e)
     {
-        var name = await ChannelCreateDialog.ShowAsync(XamlRoot);
-        if (name is not null)
-            ViewModel.Selection = new NavSelection(NavKind.MyChannel, name);
+        var channelId = await ChannelCreateDialog.ShowAsync(XamlRoot);
+        if (channelId is not null)
+            ViewModel.Selection = new NavSelection(NavKind.MyChannel, channelId);
     }
 
     private void OnSearchTextChanged(AutoSuggestBox sender, AutoSuggestBoxTextChangedEventArgs args)

@@ -363,22 +363,22 @@ public sealed partial class CalendarPage : Page
         PanelWeekday.Text = _selected.ToString("dddd", Ko);
         PanelTodayBadge.Visibility = _selected == today ? Visibility.Visible : Visibility.Collapsed;
 
-        var dd = items.Where(i => i.DDay is not null).Select(i => i.DDay!).ToList();
-        var tr = items.Where(i => i.Todo is not null).Select(i => i.Todo!).ToList();
+        var dayDDays = items.Where(i => i.DDay is not null).Select(i => i.DDay!).ToList();
+        var dayTodos = items.Where(i => i.Todo is not null).Select(i => i.Todo!).ToList();
 
         PanelEmpty.Visibility = items.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
-        PanelDDayLabel.Visibility = dd.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
-        PanelDDays.ItemsSource = dd.Select(o => DDayRow.From(o.Item, now, null, o.Date)).ToList();
-        PanelTodoLabel.Visibility = tr.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
-        PanelTodoLabel.Text = $"할 일 · {tr.Count(e => !e.Item.Done)} 남음";
-        PanelTodos.ItemsSource = tr.Select(e => TodoRow.From(e.Item, now, null)).ToList();
+        PanelDDayLabel.Visibility = dayDDays.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+        PanelDDays.ItemsSource = dayDDays.Select(o => DDayRow.From(o.Item, now, null, o.Date)).ToList();
+        PanelTodoLabel.Visibility = dayTodos.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+        PanelTodoLabel.Text = $"할 일 · {dayTodos.Count(e => !e.Item.Done)} 남음";
+        PanelTodos.ItemsSource = dayTodos.Select(e => TodoRow.From(e.Item, now, null)).ToList();
     }
 
     // ── 칩(줄) ──────────────────────────────────────────────
 
     private Border Chip(CalendarDayItem item, DateTime today, DateTimeOffset now)
     {
-        void Put(Grid fg, FrameworkElement el, int col) { Grid.SetColumn(el, col); fg.Children.Add(el); }
+        void Put(Grid grid, FrameworkElement el, int col) { Grid.SetColumn(el, col); grid.Children.Add(el); }
 
         Grid row = new()
         {
