@@ -94,8 +94,7 @@ public sealed partial class InboxPage : Page
         HasNoChannelIcon = image is null;
         AvatarBackground = NavPane.AvatarBrush(
             image, Avatar.ColorFor(_appId ?? ""), IsEnded);
-        var local = AppServices.Inbox.Feed(_appId, 200);
-        Sections = FeedBuilder.Build(local, DateTimeOffset.UtcNow, IsEnded);
+        Sections = FeedBuilder.Build(AppServices.Inbox.Feed(_appId, 200), DateTimeOffset.UtcNow, IsEnded);
         foreach (var card in Sections.SelectMany(s => s.Cards)) AttachmentImages.Ensure(card.MessageId, card.ImageUrl);
         Bindings.Update();
     }

@@ -187,7 +187,7 @@ public sealed partial class RowTemplates : ResourceDictionary
 
     public static Brush CountBackground(bool today) => today
         ? (Brush)ThemeRes.Current["AccentFillColorDefaultBrush"]
-        : (Brush)new SolidColorBrush(Microsoft.UI.Colors.Transparent);
+        : new SolidColorBrush(Microsoft.UI.Colors.Transparent);
 
     public static Thickness CountPadding(bool today) =>
         today ? new Thickness(8, 4, 8, 4) : new Thickness(0);

@@ -148,7 +148,7 @@ public sealed partial class MainWindow : Window
         DDayService.Reschedule();
 
         // Ctrl+, → 설정 (VirtualKey에 OemComma가 없다 — VK_OEM_COMMA = 188).
-        ((UIElement)Root).KeyDown += (_, e) =>
+        Root.KeyDown += (_, e) =>
         {
             if (e.Key == (VirtualKey)VkOemComma && IsCtrlDown())
             {

@@ -46,7 +46,7 @@ public sealed class DDayRow
         var target = occurrence ?? DDayCalc.NextOccurrence(d, now);
         var days = DDayCalc.Days(target, now);
         var lunar = d.IsLunar ? DDayCalc.LunarLabel(target) : "";
-        var row = new DDayRow
+        return new DDayRow
         {
             IsHighlighted = highlightId is not null && d.Id == highlightId,
             Id = d.Id,
@@ -63,7 +63,6 @@ public sealed class DDayRow
             IsToday = days == 0,
             IsPast = days < 0 && (occurrence.HasValue || !d.IsRepeating),
         };
-        return row;
     }
 
     /// <summary>반복 규칙을 표시 문구로 바꾼다. 반복하지 않으면 null.</summary>

@@ -126,7 +126,7 @@ namespace TelsaLor.App.Controls
         var panel = new Microsoft.UI.Xaml.Controls.StackPanel { Width = 280, Spacing = 8 };
         Microsoft.UI.Xaml.Automation.AutomationProperties.SetAutomationId(panel, "MemberFlyout");
 
-        _flyoutInitial = new Microsoft.UI.Xaml.Controls.TextBlock { HorizontalAlignment = Microsoft.UI.Xaml.HorizontalAlignment.Center, VerticalAlignment = Microsoft.UI.Xaml.VerticalAlignment.Center, FontSize = 13, Foreground = (Microsoft.UI.Xaml.Media.Brush)new Microsoft.UI.Xaml.Media.SolidColorBrush(Windows.UI.Color.FromArgb(255, 63, 63, 70)) };
+        _flyoutInitial = new Microsoft.UI.Xaml.Controls.TextBlock { HorizontalAlignment = Microsoft.UI.Xaml.HorizontalAlignment.Center, VerticalAlignment = Microsoft.UI.Xaml.VerticalAlignment.Center, FontSize = 13, Foreground = new Microsoft.UI.Xaml.Media.SolidColorBrush(Windows.UI.Color.FromArgb(255, 63, 63, 70)) };
         _flyoutAvatar = new Microsoft.UI.Xaml.Controls.Border
         {
             Width = 30,

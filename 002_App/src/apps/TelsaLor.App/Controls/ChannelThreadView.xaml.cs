@@ -278,7 +278,7 @@ public sealed partial class ChannelThreadView : UserControl
                 TextWrapping = TextWrapping.Wrap,
             },
         };
-        AutomationProperties.SetAutomationId((TextBlock)bubble.Child, "RecipientReply");
+        AutomationProperties.SetAutomationId(bubble.Child, "RecipientReply");
         grid.Children.Add(bubble);
 
         var timeText = new TextBlock
