@@ -22,8 +22,8 @@ public static class BackupService
 
     public static BackupFile Build(ISet<BackupSectionKind> kinds, DateTimeOffset now) => new()
     {
-        Format = "telsalor.backup",
-        Version = 1,
+        Format = BackupFile.FormatId,
+        Version = BackupFile.CurrentVersion,
         ExportedAt = BackupFormat.Instant(now),
         Source = new BackupSource("windows", UpdateChecker.InstalledVersion),
         Sections = new BackupSections

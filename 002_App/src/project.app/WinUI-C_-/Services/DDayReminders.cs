@@ -14,7 +14,7 @@ public static class DDayReminders
         {
             var notifier = ToastNotifiers.Create();
             ClearOurs(notifier);
-            foreach (var r in DDayCalc.PlannedReminders(items, now, 60, 3))
+            foreach (var r in DDayCalc.PlannedReminders(items, now, DDayCalc.DefaultBudget, DDayCalc.DefaultRollingK))
             {
                 var doc = new Windows.Data.Xml.Dom.XmlDocument();
                 doc.LoadXml(Payload(r));

@@ -15,14 +15,14 @@ public static class ImagePreparer
             var decoder = await BitmapDecoder.CreateAsync(source);
             var ow = decoder.OrientedPixelWidth;
             var oh = decoder.OrientedPixelHeight;
-            var scale = Math.Min(1.0, 1600.0 / Math.Max(ow, oh));
+            var scale = Math.Min(1.0, (double)ImageAttachment.MaxPixel / Math.Max(ow, oh));
             var tw = (uint)Math.Max(1, Math.Round(ow * scale));
             var th = (uint)Math.Max(1, Math.Round(oh * scale));
 
-            var jpg = await EncodeAsync(decoder, tw, th, 0.8);
-            if (jpg.Length > 2 * 1024 * 1024)
-                jpg = await EncodeAsync(decoder, tw, th, 0.6);
-            return jpg.Length <= 2 * 1024 * 1024 ? new Prepared(jpg, (int)tw, (int)th, displayName) : null;
+            var jpg = await EncodeAsync(decoder, tw, th, ImageAttachment.Quality);
+            if (jpg.Length > ImageAttachment.MaxBytes)
+                jpg = await EncodeAsync(decoder, tw, th, ImageAttachment.FallbackQuality);
+            return jpg.Length <= ImageAttachment.MaxBytes ? new Prepared(jpg, (int)tw, (int)th, displayName) : null;
         }
         catch (Exception e)
         {
