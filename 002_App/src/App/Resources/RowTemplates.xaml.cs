@@ -18,7 +18,7 @@ using Windows.UI.Text;
 namespace TelsaLor.App.Resources;
 
 /// <summary>
-/// RowTemplates — 디데이 / 할 일 행 템플릿의 이벤트 처리와 {x:Bind} 계산자/변환기 (md:306-316).
+/// RowTemplates — 디데이 / 할 일 행 템플릿의 이벤트 처리와 {x:Bind} 계산자/변환기.
 /// </summary>
 public sealed partial class RowTemplates : ResourceDictionary
 {
@@ -27,8 +27,8 @@ public sealed partial class RowTemplates : ResourceDictionary
         InitializeComponent();
     }
 
-    // ─── 디데이 행 (md:309) ───
-    /// <summary>하이라이트된 행을 뷰에 스크롤로 드러낸다(md:309).</summary>
+    // ─── 디데이 행 ───
+    /// <summary>하이라이트된 행을 뷰에 스크롤로 드러낸다.</summary>
     private void OnDDayRowLoaded(object sender, RoutedEventArgs e)
     {
         if (sender is FrameworkElement { DataContext: DDayRow { IsHighlighted: true } })
@@ -44,7 +44,7 @@ public sealed partial class RowTemplates : ResourceDictionary
         return id == null ? null : DDayService.All().FirstOrDefault(d => d.Id == id);
     }
 
-    /// <summary>더블클릭 → 수정 (md:256).</summary>
+    /// <summary>더블클릭 → 수정.</summary>
     private async void OnDDayRowDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
     {
         if (FindDDay(sender) is { } d && ((FrameworkElement)sender).XamlRoot is { } root)
@@ -53,7 +53,7 @@ public sealed partial class RowTemplates : ResourceDictionary
         }
     }
 
-    /// <summary>행 메뉴/버튼의 "수정"(md:308, 투두와 동일 패턴).</summary>
+    /// <summary>행 메뉴/버튼의 "수정"(투두와 동일 패턴).</summary>
     private async void OnDDayEdit(object sender, RoutedEventArgs e)
     {
         if (FindDDay(sender) is { } d && ((FrameworkElement)sender).XamlRoot is { } root)
@@ -75,7 +75,7 @@ public sealed partial class RowTemplates : ResourceDictionary
         }
     }
 
-    // ─── 할 일 행 (md:312) ───
+    // ─── 할 일 행 ───
     private void OnTodoRowLoaded(object sender, RoutedEventArgs e)
     {
         if (sender is FrameworkElement { DataContext: TodoRow { IsHighlighted: true } })
@@ -134,7 +134,7 @@ public sealed partial class RowTemplates : ResourceDictionary
         }
     }
 
-    /// <summary>행에 포인터가 올라가면 우측 버튼(☑/✎/🗑)을 보이고, 벗어나면 숨긴다(md:314).</summary>
+    /// <summary>행에 포인터가 올라가면 우측 버튼(☑/✎/🗑)을 보이고, 벗어나면 숨긴다.</summary>
     private void OnRowPointerEntered(object sender, PointerRoutedEventArgs e)
     {
         RowHover.SetVisible(sender, true);
@@ -145,7 +145,7 @@ public sealed partial class RowTemplates : ResourceDictionary
         RowHover.SetVisible(sender, false);
     }
 
-    /// <summary>행 삭제 확인(md:250, 항목 XamlRoot에 올린다).</summary>
+    /// <summary>행 삭제 확인(항목 XamlRoot에 올린다).</summary>
     private static async System.Threading.Tasks.Task<bool> ConfirmDelete(XamlRoot root, string title, string name)
     {
         var dialog = new ContentDialog
@@ -175,7 +175,7 @@ public sealed partial class RowTemplates : ResourceDictionary
     public static Brush PastelBrush(string appId) =>
         AvatarBrushes.Pastel(Core.Local.Avatar.ColorFor(appId));
 
-    // ─── 디데이 행 (md:218, md:309) ───
+    // ─── 디데이 행 ───
     public static Brush DDayRowBorder(bool today, bool highlighted) =>
         (Brush)ThemeRes.Current[highlighted ? "AccentFillColorDefaultBrush"
             : today ? "DDayHeroBorderBrush" : "CardStrokeColorDefaultBrush"];
@@ -204,16 +204,16 @@ public sealed partial class RowTemplates : ResourceDictionary
         ? "TextOnAccentFillColorPrimaryBrush"
         : past ? "TextFillColorSecondaryBrush" : "AccentTextFillColorPrimaryBrush"];
 
-    // ─── 할 일 행 (md:219, md:313) ───
+    // ─── 할 일 행 ───
     public static Brush TodoRowBorder(bool highlighted) =>
         (Brush)ThemeRes.Current[highlighted ? "AccentFillColorDefaultBrush" : "CardStrokeColorDefaultBrush"];
 
-    /// <summary>완료한 행은 연하게(md:219 opacity .62).</summary>
+    /// <summary>완료한 행은 연하게(opacity .62).</summary>
     public static double TodoRowOpacity(bool done) => done ? 0.62 : 1;
 
     public static TextDecorations TitleDecorations(bool done) => done ? TextDecorations.Strikethrough : TextDecorations.None;
 
-    /// <summary>우클릭 메뉴 토글 항목의 아이콘 — 완료 해제(역화살표) / 완료(체크) (md:308).</summary>
+    /// <summary>우클릭 메뉴 토글 항목의 아이콘 — 완료 해제(역화살표) / 완료(체크).</summary>
     public static Geometry ToggleMenuIcon(bool done) => (Geometry)XamlBindingHelper.ConvertValue(
         typeof(Geometry), done
             ? "M3.75 3.125C3.75 2.7798 4.0298 2.5 4.375 2.5C4.7202 2.5 5 2.7798 5 3.125V7.9283L8.9638 3.9645C10.9164 2.0118 14.0823 2.0118 16.0349 3.9645C17.9875 5.9171 17.9875 9.0829 16.0349 11.0355L9.7535 17.317C9.5094 17.561 9.1137 17.561 8.8696 17.317C8.6255 17.0729 8.6255 16.6771 8.8696 16.433L15.151 10.1517C16.6155 8.6872 16.6155 6.3128 15.151 4.8483C13.6865 3.3839 11.3122 3.3839 9.8477 4.8483L5.946 8.75H10.625C10.9702 8.75 11.25 9.0298 11.25 9.375C11.25 9.7202 10.9702 10 10.625 10H4.5C4.0858 10 3.75 9.6642 3.75 9.25V3.125Z"
