@@ -7,6 +7,7 @@ public static class DDayService
 {
     private static readonly object Gate = new();
     private static Task _pending = Task.CompletedTask;
+
     public static IReadOnlyList<LocalDDay> All() => AppServices.Store.DDays();
 
     public static void Save(LocalDDay dday)

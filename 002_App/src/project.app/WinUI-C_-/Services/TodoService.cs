@@ -7,6 +7,7 @@ public static class TodoService
 {
     private static readonly object Gate = new();
     private static Task _pending = Task.CompletedTask;
+
     public static IReadOnlyList<LocalTodo> All() => AppServices.Store.Todos();
 
     public static void Save(LocalTodo todo)
