@@ -26,6 +26,9 @@ public class DeveloperTabTests
             // 답 받기 사례만 선택지를 보낸다.
             if (step == IntegrationStep.Send)
                 Assert.True(uc.IsAsk == (code.Contains("승인") && code.Contains("반려")), where);
+            // 탈퇴 단계는 Placement가 안내하는 외부 ID 엔드포인트를 부른다.
+            if (step == IntegrationStep.Disconnect)
+                Assert.True(code.Contains("http://127.0.0.1:8080/v1/subscriptions/external?external_id="), where);
         }
     }
 

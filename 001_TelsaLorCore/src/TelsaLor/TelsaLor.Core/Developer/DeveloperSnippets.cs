@@ -286,7 +286,7 @@ req, _ := http.NewRequest(""DELETE"", ""@URL@""+url.QueryEscape(userID), nil)
 req.Header.Set(""Authorization"", ""Bearer ""+os.Getenv(""TELSALOR_API_KEY""))
 http.DefaultClient.Do(req)",
         };
-        return tpl.Replace(HintPh, "탈퇴하거나 「알림 끄기」를 누른 회원의 ID").Replace(UrlPh, b + "/subscriptions?external_id=");
+        return tpl.Replace(HintPh, "탈퇴하거나 「알림 끄기」를 누른 회원의 ID").Replace(UrlPh, b + "/subscriptions/external?external_id=");
     }
 
     public static string MaskKey(string key)
