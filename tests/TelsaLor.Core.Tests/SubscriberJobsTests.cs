@@ -153,6 +153,14 @@ public class SubscriberJobsTests
         await d.Poller.RefreshNowAsync();
 
         Assert.Equal("택배가 도착했습니다", Assert.Single(Assert.Single(announced)).Body);
+
+        // 보고 있는 채널에 온 소식은 알리지 않고 읽음으로 두며, 다음 당기기에서 서버에도 알린다.
+        (d.Poller.WindowVisible, d.Poller.ViewingApp) = (() => true, () => ch.Id);
+        var seen = s.State.Post(ch.Id, Notice("보는 중에 온 소식"));
+        await d.Poller.RefreshNowAsync();
+        await d.Poller.RefreshNowAsync();
+        Assert.Single(announced);
+        Assert.NotNull(Assert.Single(s.State.FindMessage(seen.MessageId)!.Deliveries).ReadAt);
     }
 
     [Fact]

@@ -90,9 +90,16 @@ public sealed class InboxPoller
             var (toRead, toNotify) = Split(fresh, visible, viewing);
 
             // Something is on screen: landing there is being read, and the menubar
-            // count should reflect that instead of floating on forever.
-            if (toRead.Count > 0 && viewing is not null)
-                _store.MarkAppRead(viewing, DateTimeOffset.UtcNow);
+            // count should reflect that instead of floating on forever. Queued like
+            // any other read, so the next push tells the server and other devices.
+            if (toRead.Count > 0 && viewing is not null && _store.MarkAppRead(viewing, DateTimeOffset.UtcNow) > 0)
+                _store.Enqueue(new OutboxOp
+                {
+                    Id = Guid.NewGuid().ToString(),
+                    Type = OutboxType.MarkAppRead,
+                    Payload = new Dictionary<string, string> { ["application_id"] = viewing },
+                    CreatedAt = DateTimeOffset.UtcNow,
+                });
 
             // Recorded BEFORE raising, whether or not anyone is listening, so the
             // same messages are not announced again on the next tick.
