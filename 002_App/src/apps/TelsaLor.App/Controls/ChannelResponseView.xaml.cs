@@ -28,6 +28,7 @@ public sealed partial class ChannelResponseView : UserControl
     private object? _renderedSummaries;
     private IReadOnlySet<string>? _renderedUnseen;
     private object? _renderedStats;
+    private object? _renderedChipStats;
     private string? _renderedFilter;
     private ImageFetchFailure? _renderedBand;
 
@@ -44,6 +45,7 @@ public sealed partial class ChannelResponseView : UserControl
         _renderedSummaries = null;
         _renderedUnseen = null;
         _renderedStats = null;
+        _renderedChipStats = null;
         _renderedFilter = null;
         _ = _store.LoadThreadSummariesAsync(messageId);
     }
@@ -195,10 +197,11 @@ public sealed partial class ChannelResponseView : UserControl
     private void RenderRecipients(ConsoleMessageDetail d, ResponseStats st)
     {
         var s = _store;
-        if (!ReferenceEquals(_renderedStats, st)
+        if (!ReferenceEquals(_renderedChipStats, st)
             || _renderedFilter != s.RecipientFilter
             || FilterChips.Children.Count == 0)
         {
+            _renderedChipStats = st;
             _renderedFilter = s.RecipientFilter;
             FilterChips.Children.Clear();
             AddChip(null, "전체", "FilterAll");
