@@ -92,7 +92,8 @@ public sealed class InboxPoller
             // Something is on screen: landing there is being read, and the menubar
             // count should reflect that instead of floating on forever. Queued like
             // any other read, so the next push tells the server and other devices.
-            if (toRead.Count > 0 && viewing is not null && _store.MarkAppRead(viewing, DateTimeOffset.UtcNow) > 0)
+            if (toRead.Count > 0 && viewing is not null
+                && _store.MarkAppRead(viewing, DateTimeOffset.UtcNow) > 0)
                 _store.Enqueue(new OutboxOp
                 {
                     Id = Guid.NewGuid().ToString(),
